@@ -1,0 +1,933 @@
+using Microsoft.Win32;
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Management;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace NavigateProInstallerExe
+{
+    public partial class MainWindow : Window, INotifyPropertyChanged, System.Windows.Markup.IComponentConnector
+    {
+        public void InstallOnlyPlantronicsSuport()
+        {
+            string text = "";
+            bool isIterate = false;
+
+            // Each state either sets isIterate to false, which runs the next state at once in the
+            // same pass, or to true, which leaves the loop and waits for a later call to carry on
+            // from the stored m_installationState.
+            while (isIterate == false)
+            {
+                switch (m_installationState)
+                {
+                    case (MainWindow.Enum_InstallationState.START_UNINSTALL_ALL_PLANTRONICS_SUPPORT):
+                        text = m_installationState.ToString();
+                        // The state moves on before any check, so if the add-support branch below
+                        // is not taken, the next call continues with the uninstall phases.
+                        this.m_installationState = (this.m_installationState = Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKStartup);
+                        isIterate = false;
+                        {
+                            if (m_addPlantronicsSupport == true) // do both uninstall and install
+                            {
+                                if (m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_OLD_VERSION ||
+                                    m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
+                                {
+                                    // This puts back the start state that was just moved past, so
+                                    // UninstallAllPlantronicsSupport sees
+                                    // START_UNINSTALL_ALL_PLANTRONICS_SUPPORT while it runs.
+                                    m_installationState = Enum_InstallationState.START_UNINSTALL_ALL_PLANTRONICS_SUPPORT;
+                                    UninstallAllPlantronicsSupport();
+                                    m_installingstatus = "Uninstalling Plantronics SDK phase: " + m_installationState.ToString();
+                                    isIterate = true;
+                                }
+                            }
+                        }
+                        break;
+                    case Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKStartup:
+                    case Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKRuntime:
+                        text = ("Uninstalling Plantronics SDK phase: " + m_installationState.ToString());
+                        UninstallAllPlantronicsSupport();
+                        isIterate = true;
+                        break;
+                    case Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKNativeRuntime:
+                        text = ("Uninstalling Plantronics SDK phase: " + m_installationState.ToString());
+                        // The last uninstall phase runs nothing itself. It only hands over to
+                        // START_INSTALLATION in the same pass.
+                        m_installationState = Enum_InstallationState.START_INSTALLATION;
+                        isIterate = false;
+                        break;
+                    case Enum_InstallationState.START_INSTALLATION:
+                        text = "START_INSTALLATION";
+                        // The working directory is set before it is logged, so the log line that
+                        // follows shows the installation subdirectory.
+                        System.IO.Directory.SetCurrentDirectory(this.m_installationFullPathSubDirectory);
+                        ProgressString += (GetCurrentWorkingDirectory() + "\n");
+                        SetupReferencesToIntallationDirectory();
+                        this.m_installationState = Enum_InstallationState.CHANGE_TO_INSTALLATION_DIRECTORY;
+                        ChangeWorkingDirectoryToInstallation();
+                        isIterate = true;
+                        break;
+                    case Enum_InstallationState.CHANGE_TO_INSTALLATION_DIRECTORY:
+                        ProgressString += "CHANGE_TO_INSTALLATION_DIRECTORY - completed\n";
+                        ProgressString += (GetCurrentWorkingDirectory() + "\n");
+                        ProgressString += (m_workingdirectory + "\n");
+                        ProgressString += (m_plantronicsDirectory + "\n");
+                        ProgressString += (m_userPreferenceFile + "\n");
+
+                        text = "CHANGE_TO_INSTALLATION_DIRECTORY";
+                        SavingUserPreferences.Visibility = System.Windows.Visibility.Visible;
+
+                        // The state moves on first so the next call saves the second set of
+                        // preferences, whichever branch below runs.
+                        this.m_installationState = Enum_InstallationState.SAVING_USER_PREFERENCE_NAVIGATE_1;
+
+                        m_installingstatus = "Saving User Preferences in Navigate 1...";
+
+                        // Step 1:
+
+                        // save user preferences
+                        if (m_wasPrevInstalledCompleted == true)
+                        {
+                            m_debugExecSequenceNumber = 20;
+                            DebugShowWindowsMessagebox("m_wasPrevInstalledCompleted == true \n");
+                            m_debugExecSequenceNumber = 21;
+                            DebugShowWindowsMessagebox("Start MigrateUserPrefOldNavigateToNavigatePro() == true \n");
+                            MigrateUserPrefOldNavigateToNavigatePro();
+                            m_debugExecSequenceNumber = 22;
+                            DebugShowWindowsMessagebox("Start SaveUsersProfileInNavigate_1() == true \n");
+                            SaveUsersProfileInNavigate_1();
+                            m_debugExecSequenceNumber = 23;
+                            DebugShowWindowsMessagebox("Done SaveUsersProfileInNavigate_1() == true \n");
+
+                            // Migration and the save run only when an earlier install finished.
+                            // Otherwise isIterate stays false and the next state follows at once,
+                            // with nothing saved.
+                            isIterate = true;
+                        }
+                        else
+                        {
+                            m_debugExecSequenceNumber = 24;
+                            DebugShowWindowsMessagebox("m_wasPrevInstalledCompleted == false \n");
+                            isIterate = false;
+                        }
+                        break;
+                    case Enum_InstallationState.SAVING_USER_PREFERENCE_NAVIGATE_1:
+                        text = "SAVING_USER_PREFERENCE_NAVIGATE_1";
+                        this.m_installationState = Enum_InstallationState.SAVING_USER_PREFERENCE_NAVIGATE_PRO;
+
+                        // Step 2:
+
+                        m_installingstatus = "Saving User Preferences in Navigate Pro ...";
+                        // This follows the same rule as the first save: nothing is saved for an
+                        // install that did not finish, and the loop goes straight on.
+                        if (m_wasPrevInstalledCompleted == true)
+                        {
+                            SavingUserPreferencesTick.Visibility = System.Windows.Visibility.Visible;
+                            ProgressStatus.Value = 10;
+                            SaveUsersProfileInNavigatePro();
+                            isIterate = true;
+                        }
+                        else
+                        {
+                            isIterate = false;
+                        }
+                        break;
+                    case Enum_InstallationState.SAVING_USER_PREFERENCE_NAVIGATE_PRO:
+                        text = "SAVING_USER_PREFERENCE_NAVIGATE_PRO";
+                        SavingUserPreferencesTick.Visibility = System.Windows.Visibility.Visible;
+                        ProgressStatus.Value = 15;
+                        if (m_addPlantronicsSupport == true) // do both uninstall and install
+                        {
+                            UninstallCurrentNavigatePro.Visibility = System.Windows.Visibility.Visible;
+                            if (m_isUnstalledNavigatePRo == true)
+                            {
+                                UninstallCurrentavigateProTick.Visibility = System.Windows.Visibility.Visible;
+                            }
+                            UninstallCurrentNavigateProCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
+                            // The state is set before the install call, so the sequence resumes at
+                            // the Startup step even when this block installs nothing.
+                            m_installationState = Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKStartup;
+
+                            InstallingPlantronicsSupports.Visibility = System.Windows.Visibility.Visible;
+                            // The component is installed only when it is missing or older. If it
+                            // is current, the loop falls through at once and
+                            // m_isInstalledPlantronics records that nothing was installed.
+                            if (m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_OLD_VERSION ||
+                                m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
+                            {
+                                m_installingstatus = "Installing Plantronics headsets support ...";
+                                StatusTextBox.Content = m_installingstatus;
+                                InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
+                                InstallPlantroniceSupportSpokesSDKStartup();
+                                m_isInstalledPlantronics = true;
+                                isIterate = true;
+                            }
+                            else
+                            {
+                                InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
+                                m_isInstalledPlantronics = false;
+                                isIterate = false;
+                            }
+                        }
+                        else if (m_removePlantronicsSupport == true) // do only uninstall and install
+                        {
+                            if (m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED ||
+                                m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NEW_VERSION_INSTALLED)
+                            {
+                                m_installingstatus = "Uninstalling Plantronics Hub headsets support ...";
+                                StatusTextBox.Content = m_installingstatus;
+                                InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
+                                UnInstallPlantroniceSupportSpokesSDKStartup();
+                                m_isInstalledPlantronics = true;
+                                isIterate = true;
+                            }
+                            else
+                            {
+                                InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
+                                m_isInstalledPlantronics = false;
+                                isIterate = false;
+                            }
+                        }
+                        else    // do neither uninstall and install
+                        {
+                            // With neither add nor remove chosen, all three SDK steps are skipped
+                            // and the run jumps to the final SDK state in this pass.
+                            ProgressStatus.Value = 40;
+                            text = "INSTALLING_PLANTRONICES_SUPPORTS: SpokesRuntime";
+                            m_installationState = Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKNativeRuntime;
+                            isIterate = false;
+                        }
+
+                        break;
+                    case Enum_InstallationState.UNINSTALLING_CURRENT_NAVIGATE_PRO:
+                        ProgressStatus.Value = 20;
+                        text = "UNINSTALLING_CURRENT_NAVIGATE_PRO";
+                        if (m_isUnstalledNavigatePRo == true)
+                        {
+                            UninstallCurrentavigateProTick.Visibility = System.Windows.Visibility.Visible;
+                        }
+                        UninstallCurrentNavigateProCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
+
+                        InstallingPlantronicsSupports.Visibility = System.Windows.Visibility.Visible;
+                        // Whichever branch runs, the next state is the Startup step. If no branch
+                        // below sets isIterate, it stays at its previous value.
+                        m_installationState = Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKStartup;
+
+                        if (m_addPlantronicsSupport == true) // do only install
+                        {
+                            if (m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_OLD_VERSION ||
+                                m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
+                            {
+                                m_installingstatus = "Installing HUB_SDK_Startup Plantronics Hub headsets support ...";
+                                StatusTextBox.Content = m_installingstatus;
+                                InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
+                                InstallPlantroniceSupportSpokesSDKStartup();
+                                m_isInstalledPlantronics = true;
+                                isIterate = true;
+                            }
+                        }
+                        else if (m_removePlantronicsSupport == true) // do only uninstall
+                        {
+                            if (m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED ||
+                                m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NEW_VERSION_INSTALLED)
+                            {
+                                m_installingstatus = "Uninstalling HUB_SDK_Startup Plantronics Hub headsets support ...";
+                                StatusTextBox.Content = m_installingstatus;
+                                InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
+                                UnInstallPlantroniceSupportSpokesSDKStartup();
+                                m_isInstalledPlantronics = true;
+                                isIterate = true;
+                            }
+                        }
+                        else    // do neither uninstall and install
+                        {
+                            InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
+                            m_isInstalledPlantronics = false;
+                            isIterate = false;
+                        }
+                        break;
+
+                    case Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKStartup:
+                        ProgressStatus.Value = 30;
+                        text = "INSTALLING_PLANTRONICES_SUPPORTS: SpokesStartup";
+                        // This step works on the RUNTIME status even though the state is named
+                        // Startup. Each SDK state acts on the next component down the chain.
+                        m_installationState = Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKRuntime;
+
+                        if (m_addPlantronicsSupport == true) // do only install
+                        {
+                            if (m_plantronics_HUB_SDK_RUNTIME_InstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_OLD_VERSION ||
+                                m_plantronics_HUB_SDK_RUNTIME_InstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
+                            {
+                                m_installingstatus = "Installing HUB_SDK_RUNTIME Plantronics headsets Hub SDK Runtime support ...";
+                                StatusTextBox.Content = m_installingstatus;
+                                InstallPlantroniceSupportSpokesSDKRuntime();
+                                isIterate = true;
+                            }
+                        }
+                        else if (m_removePlantronicsSupport == true)
+                        {
+                            if (m_plantronics_HUB_SDK_RUNTIME_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED ||
+                                m_plantronics_HUB_SDK_RUNTIME_InstallationStatus != InstallationState.APPLICATION_NEW_VERSION_INSTALLED)
+                            {
+                                m_installingstatus = "Uninstalling HUB_SDK_RUNTIME Plantronics headsets Hub SDK Runtime support ...";
+                                StatusTextBox.Content = m_installingstatus;
+                                UnInstallPlantroniceSupportSpokesSDKRuntime();
+                                isIterate = true;
+                            }
+                        }
+
+                        break;
+
+                    case Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKRuntime:
+                        ProgressStatus.Value = 40;
+                        text = "INSTALLING_PLANTRONICES_SUPPORTS: SpokesRuntime";
+                        // This step works on the NATIVE_RUNTIME component and then moves to the
+                        // state that reports the SDK result.
+                        m_installationState = Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKNativeRuntime;
+
+                        if (m_addPlantronicsSupport == true) // do only install
+                        {
+                            if (m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_OLD_VERSION ||
+                                m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
+                            {
+                                m_installingstatus = "Installing HUB_SDK_NATIVE_RUNTIME Plantronics headsets Spokes SDK Native Runtime support ...";
+                                StatusTextBox.Content = m_installingstatus;
+                                InstallPlantroniceSupportSpokesSDKNativeRuntime();
+                                isIterate = true;
+                            }
+                        }
+                        else if (m_removePlantronicsSupport == true)
+                        {
+                            if (m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED ||
+                                m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus != InstallationState.APPLICATION_NEW_VERSION_INSTALLED)
+                            {
+                                m_installingstatus = "Uninstalling HUB_SDK_NATIVE_RUNTIME Plantronics headsets Spokes SDK Native Runtime support ...";
+                                StatusTextBox.Content = m_installingstatus;
+                                UnInstallPlantroniceSupportSpokesSDKNativeRuntime();
+                                isIterate = true;
+                            }
+                        }
+                        break;
+
+                    case Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKNativeRuntime:
+                        ProgressStatus.Value = 50;
+                        // After the SDK work the sequence goes to restoring preferences, and it
+                        // runs straight on because isIterate is false.
+                        this.m_installationState = Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_1;
+
+                        text = "INSTALLING_PLANTRONICES_SUPPORTS: SpokesNativeRuntime";
+                        InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
+                        // The message depends on m_isInstalledPlantronics, which only the Startup
+                        // step sets. The Runtime and Native Runtime steps do not change it.
+                        if (m_isInstalledPlantronics == true)
+                        {
+                            InstallingPlantronicsSupportsTick.Visibility = System.Windows.Visibility.Visible;
+                            InstallingPlantronicsSupports.Content = "Plantronics HUB_SDK_NATIVE_RUNTIME Support is installed, version: 3.24.53524.36336";
+                        }
+                        else
+                        {
+                            InstallingPlantronicsSupports.Content = "Plantronics HUB_SDK_NATIVE_RUNTIME Support is already upto date version: 3.24.53524.36336";
+                        }
+
+                        InstallingNavigatePro.Visibility = System.Windows.Visibility.Visible;
+                        InstallingNavigateProCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
+
+                        isIterate = false;
+                        break;
+                    case Enum_InstallationState.INSTALLING_NEW_NAVIGATE_PRO:
+                        ProgressStatus.Value = 70;
+                        text = "INSTALLING_NEW_NAVIGATE_PRO";
+                        InstallingNavigateProCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
+                        if (m_isInstalledNavigatePro == true)
+                        {
+                            InstallingNavigateProTick.Visibility = System.Windows.Visibility.Visible;
+                            InstallingNavigatePro.Content = "Installing NavigatePro v" + m_navigateProVersion;
+                        }
+                        else
+                        {
+                            InstallingNavigatePro.Content = "Already installed NavigatePro v" + m_navigateProVersion;
+                        }
+
+                        RestoringUserPreferences.Visibility = System.Windows.Visibility.Visible;
+                        m_installingstatus = "Restoring User Preferences ...";
+                        StatusTextBox.Content = m_installingstatus;
+
+                        // The restore call runs after the state is set, so the next call continues
+                        // with the second restore.
+                        this.m_installationState = Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_1;
+                        RestoreUsersProfileNavigate1();
+                        isIterate = true;
+                        break;
+                    case Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_1:
+                        ProgressStatus.Value = 70;
+                        text = "RESTORING_USER_PREFEFERNCES_NAVIGATE_1";
+                        InstallingNavigateProCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
+                        this.m_installationState = Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_PRO;
+
+                        RestoreUsersProfileNavigatePro();
+                        isIterate = true;
+                        break;
+                    case Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_PRO:
+                        ProgressStatus.Value = 90;
+                        text = "RESTORING_USER_PREFEFERNCES_NAVIGATE_PRO";
+                        RestoringUserPreferencesTick.Visibility = System.Windows.Visibility.Visible;
+
+                        Cleaningup.Visibility = System.Windows.Visibility.Visible;
+                        this.m_installationState = Enum_InstallationState.CLEANING_UP;
+                        m_installingstatus = "Cleaning up ...";
+                        StatusTextBox.Content = m_installingstatus;
+                        Cleanup();
+                        isIterate = true;
+                        break;
+                    case Enum_InstallationState.CLEANING_UP:
+                        ProgressString += "Setting up MultiInstances in Registry Local Machine \n\n";
+                        // The stored value is read as text, and any value other than "0" counts as
+                        // enabled. If the value is missing it is created with 0.
+                        bool multipleInstance = (m_registryManager.ReadAndCreateRegistryLocalMachineMemberIntType("MultipleInstances", 0, false) == "0") ? false : true;
+                        // Server platforms must allow multiple instances and desktops must not.
+                        // The registry is written only when the stored value differs.
+                        if (m_isServerPlatform == true)
+                        {
+                            if (multipleInstance == false)
+                            {
+                                m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", 1, false);
+                            }
+                        }
+                        else
+                        {
+                            if (multipleInstance == true)
+                            {
+                                m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", 0, false);
+                            }
+                        }
+                        // Crash-dump settings are written only if they are not already present.
+                        InstallWindowErrorReport();
+
+                        ProgressStatus.Value = 100;
+                        text = "CLEANING_UP";
+                        CleaningupTick.Visibility = System.Windows.Visibility.Visible;
+                        // The completion event is set only when there is no login step. Otherwise
+                        // the waiting worker keeps blocking until INSTALL_USER_LOGIN_INFORMATION
+                        // has run.
+                        if (this.m_isInstallUserInfo == true)
+                        {
+                            this.m_installationState = Enum_InstallationState.INSTALL_USER_LOGIN_INFORMATION;
+                            isIterate = false;
+                        }
+                        else
+                        {
+                            this.m_installationCompletedSignalEvent.Set();
+                        }
+                        isIterate = true;
+                        break;
+
+                    case Enum_InstallationState.INSTALL_USER_LOGIN_INFORMATION:
+                        // The state returns to CLEANING_UP after the login step.
+                        this.m_installationState = Enum_InstallationState.CLEANING_UP;
+                        m_installingstatus = "Installing User Login information to Windows Users profile ...";
+                        StatusTextBox.Content = m_installingstatus;
+                        try
+                        {
+                            InstallUserInfoCsvFile();
+                            InstallUserLoginInfoTick.Visibility = System.Windows.Visibility.Visible;
+                        }
+                        catch (Exception ex)
+                        {
+                            ProgressString += (ex.Message + "\n\n");
+                            InstallUserLoginInfoCross.Visibility = System.Windows.Visibility.Visible;
+                        }
+                        // This wakes DoWork_WaitForInstallationComplete, so the completion handler
+                        // runs whether or not the import succeeded.
+                        this.m_installationCompletedSignalEvent.Set();
+                        isIterate = true;
+                        break;
+                    case Enum_InstallationState.LAUNCH_NAVIGATE_PRO:
+                        isIterate = true;
+                        break;
+                    case Enum_InstallationState.IDLE:
+                    case Enum_InstallationState.DOWNLOADING_INSTALLATION_FILE:
+                    case Enum_InstallationState.DOWNLOADING_INSTALLATION_FILE_DONE:
+                    default:
+                        break;
+                } // switch
+                ProgressString = ProgressString + text + " complete\n";
+            } // while
+        }
+        public void DoWork_WaitForInstallationComplete(object sender, DoWorkEventArgs e)
+        {
+            // This blocks the background worker thread, not the UI, until the install sequence
+            // sets m_installationCompletedSignalEvent.
+            m_installationCompletedSignalEvent.WaitOne();
+        }
+
+        /// <summary>
+        /// This runs when the wait worker finishes. It marks the install as completed and then
+        /// either records the result in the registry or exits.
+        /// </summary>
+        public void DoWork_CompletedInstallation(object sender, RunWorkerCompletedEventArgs e)
+        {
+            m_isInstallationCompleted = true;
+            // Windows restart is allowed again before any path below can end the process.
+            AllowWindowsRestart();
+
+            if (m_downloadManager.m_isQuitRequested == false)
+            {
+                CancelInstallButton.Content = "Close";
+                StatusTextBox.Content = "Installation Complete";
+                StatusTextBox.Width = 380;
+                ShortDetailInstallCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
+                if (m_isInstalledNavigatePro == true)
+                {
+                    // The previous version values are recorded only when the client was actually
+                    // installed in this run.
+                    m_registryManager.WriteRegistry("NavigateProPreviousInstalledOfficialVersion", m_prevOffcialReleaseVersion);
+                    m_registryManager.WriteRegistry("NavigateProPreviousInstalledInternalVersion", m_prevInternalReleaseVersion);
+                }
+                // These flags clear the in-progress marker and flag a new installation for the
+                // client's next start.
+                m_registryManager.WriteRegistry("NavigateProInstalling", 0);
+                m_registryManager.WriteRegistry("NavigateProNewInstallation", 1);
+                m_registryManager.WriteRegistry("UpdatesAutoCheckNotAllow", 0);
+
+            }
+            else
+            {
+                // A quit request during download ends the process with exit code 5 and skips every
+                // success step.
+                ConsoleWriteError(ErrorCode.FAIL_IN_DOWNLOADING_INSTALLATION_FILE.ToString() + " - Fail to download Installation file");
+                if (m_installFromCommandline == true)
+                {
+                    // From the command line a Return key press is sent before exiting, both here
+                    // and on success.
+                    keybd_event(VK_RETURN, 0, 1, 0);
+                }
+                System.Environment.Exit(5);
+
+            }
+            // From the command line the process always exits with 0 after this block, and
+            // "Installation success" is written even if m_isInstallationFailed is set.
+            if (m_installFromCommandline == true)
+            {
+                ConsoleWriteOutput("Installation success");
+                if (m_isInstallationFailed == false)
+                {
+                    // The icon cache refresh and launch happen only in the first instance.
+                    if (m_isFirstInstance)
+                    {
+                        RefreshIconCache();
+
+                        if (m_isLaunchNavigateProOnCompleteInstallation)
+                        {
+                            LaunchNavigatePro();
+                            this.m_installationState = Enum_InstallationState.LAUNCH_NAVIGATE_PRO;
+                        }
+                    }
+                }
+                keybd_event(VK_RETURN, 0, 1, 0);
+                System.Environment.Exit(0);
+            }
+            else
+            {
+                if (m_isInstallationFailed == false)
+                {
+
+                    ConsoleWriteOutput("Installation completed Successfully");
+                    if (m_isLaunchNavigateProOnCompleteInstallation)
+                    {
+                        m_registryManager.WriteRegistry("NavigateProNewInstallation", 1);
+                        // The line break is added to UserPrefIfMac only once, because the flag is
+                        // cleared first. For example, a stored "0" becomes "0\r\n".
+                        if (m_restoreNewLine && m_prefIfMacValueHasNewLine)
+                        {
+                            m_restoreNewLine = false;
+                            string str1 = this.m_registryManager.ReadAndCreateRegistryMemberStrType("UserPrefIfMac", "0");
+                            string str2 = str1 + "\r\n";
+                            this.m_registryManager.WriteRegistry("UserPrefIfMac", str2);
+                        }
+
+                        // The refresh, the prompt and the launch run off the UI thread, and the
+                        // task ends the whole process when done.
+                        Task.Run(() =>
+                        {
+                            RefreshIconCache();
+
+                            // Auto-install launches without asking, while interactive runs ask
+                            // first. Both paths exit with code 0.
+                            if (m_isAutoInstall == false)
+                            {
+                                if (MessageBox.Show("Installer will quit.\n\nLaunch NavigatePro?", "Installation complete", MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.Yes)
+                                {
+                                    LaunchNavigatePro();
+                                    this.m_installationState = Enum_InstallationState.LAUNCH_NAVIGATE_PRO;
+                                }
+                                else
+                                {
+                                    m_isLaunchNavigateProOnCompleteInstallation = false;
+                                }
+                            }
+                            else
+                            {
+                                LaunchNavigatePro();
+                                this.m_installationState = Enum_InstallationState.LAUNCH_NAVIGATE_PRO;
+                            }
+                            System.Environment.Exit(0);
+                        });
+                    }
+                }
+                else
+                {
+                    ConsoleWriteError(ErrorCode.INSTALLATION_FAILED.ToString());
+                }
+            }
+
+        }
+
+        /// <summary>
+        /// The DumpCount read is used only as a presence test. If it throws, the setting is treated
+        /// as absent and all three dump values are written together, so existing settings are never
+        /// overwritten.
+        /// </summary>
+        public void InstallWindowErrorReport()
+        {
+            bool rc = false;
+            try
+            {
+                m_registryManager.ReadRegistrFromWindowErrorReportSetting("DumpCount", false);
+                rc = true;
+            }
+            catch (Exception)
+            {
+                rc = false;
+            }
+            if (rc == false)
+            {
+                // DumpCount 3 keeps up to three dumps, and DumpType 2 asks Windows Error Reporting
+                // for full dumps. The folder keeps %LOCALAPPDATA% unexpanded, to be resolved per
+                // user.
+                m_registryManager.WriteRegistryToWIndowErrorReportDumpSetting("DumpCount", 3, false);
+                m_registryManager.WriteRegistryToWIndowErrorReportDumpSetting("DumpType", 2, false);
+                m_registryManager.WriteRegistryToWIndowErrorReportDumpSetting("DumpFolder", @"%LOCALAPPDATA%\NavigateSfb\CrashDumps", false);
+            }
+        }
+
+        /// <summary>
+        /// This reads the CSV named by m_userInfoFilename and writes a UserInfo.txt for each listed
+        /// Windows user. If the file is missing it does nothing. Any error is thrown again with
+        /// only its message.
+        /// </summary>
+        public void InstallUserInfoCsvFile()
+        {
+            string windowsUserDirectory = "";
+            string path = "";
+            try
+            {
+                bool isUserInfoCsvValid = false;
+                bool isAppDir = false;
+                // The parent of the Roaming folder is the user's AppData, for example
+                // "C:\Users\bob\AppData". LastIndexOf("Users") is 3 there, plus 5 gives 8, so
+                // homeDiretory is "C:\Users".
+                string c = System.IO.Directory.GetParent(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)).FullName;
+                int index = c.LastIndexOf("Users") + 5;
+                string homeDiretory = c.Substring(0, index);
+                string filename = m_userInfoFilename;
+                if (System.IO.File.Exists(filename))
+                {
+                    string dir;
+                    string directory = "";
+                    string defHomeDirectory;
+                    string fileName;
+                    string fileNameAppDir = "";
+                    string importFile;
+                    string[] lines = new string[1000];
+
+
+                    try
+                    {
+                        // If ReadAllLines fails, for example because the file is held open, it is
+                        // read again with FileShare.ReadWrite into the fixed-size array.
+                        lines = System.IO.File.ReadAllLines(filename);
+                    }
+                    catch (Exception)
+                    {
+                        try
+                        {
+                            FileStream s = new FileStream(filename, FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+                            using (System.IO.StreamReader file = new System.IO.StreamReader(s))
+                            {
+                                {
+                                    string line;
+                                    int k = 0;
+                                    while ((line = file.ReadLine()) != null)
+                                    {
+                                        lines[k] = line;
+                                        k++;
+                                    }
+                                }
+                                file.Close();
+                            }
+                            s.Close();
+                        }
+                        catch (Exception ex)
+                        {
+                            // A failed second read only shows a message. Parsing then continues
+                            // with whatever the array holds.
+                            MessageBox.Show(ex.Message + "\n" + ex.StackTrace + "\n" + windowsUserDirectory + "\n" + path + "n", "Fails to open file: " + filename, MessageBoxButton.OK, MessageBoxImage.Hand);
+
+                        }
+                    }
+
+                    // These default columns apply when the header row lacks a known heading.
+                    // Headings must match exactly, including case and spaces.
+                    int windowsUserIndexCol = 0;
+                    int importFileforUserLoginInfoIndexCol = 1;
+                    int hotDeskNumberIndexCol = 2;
+                    int hotDeskPinIndexCol = 3;
+                    int softPhoneNumberIndexCol = 4;
+                    int softPhoneHotDeskPinIndexCol = 5;
+                    int i = 0;
+
+                    string[] headings = lines[0].Split(',');
+                    foreach (string heading in headings)
+                    {
+                        if (heading == "Windows User")
+                        {
+                            windowsUserIndexCol = i;
+                        }
+                        else if (heading == "Import file")
+                        {
+                            importFileforUserLoginInfoIndexCol = i;
+                        }
+                        else if (heading == "Partner Hot Desk Number")
+                        {
+                            hotDeskNumberIndexCol = i;
+                        }
+                        else if (heading == "Partner Hot Desk Code")
+                        {
+                            hotDeskPinIndexCol = i;
+                        }
+                        else if (heading == "Softphone Hot Desk Number")
+                        {
+                            softPhoneNumberIndexCol = i;
+                        }
+                        else if (heading == "Softphone Hot Desk Code")
+                        {
+                            softPhoneHotDeskPinIndexCol = i;
+                        }
+
+                        i++;
+                    }
+
+                    string line2 = "";
+                    int j = 0;
+                    // Row 0 is the header. A null entry marks the end of the rows filled by the
+                    // fallback reader.
+                    for (j = 1; j < lines.Length; j++)
+                    {
+                        if (lines[j] == null)
+                        {
+                            break;
+                        }
+                        line2 = lines[j];
+                        // Empty lines are skipped.
+                        if (line2.Length > 0)
+                        {
+                            fileName = "";
+                            fileNameAppDir = "";
+                            dir = "";
+                            isAppDir = false;
+                            string[] colValues = line2.Split(',');
+
+                            windowsUserDirectory = colValues[windowsUserIndexCol];
+                            path = homeDiretory + "\\" + windowsUserDirectory;
+                            // A row is written only if the named user's folder exists under the
+                            // Users directory. Otherwise it is skipped silently.
+                            if (System.IO.Directory.Exists(path))
+                            {
+                                defHomeDirectory = path + "\\AppData\\Roaming";
+                                if (System.IO.Directory.Exists(defHomeDirectory))
+                                {
+                                    // Find if can access the directory AppData\Roaming"
+                                    try
+                                    {
+                                        // This checks that Roaming is readable. If so, a second
+                                        // copy is written there as well as the one under Local.
+                                        System.IO.Directory.GetAccessControl(defHomeDirectory);
+                                        isAppDir = true;
+                                        directory = defHomeDirectory + "\\NavigateSfb\\UserInfo\\";
+                                        fileNameAppDir = directory + "UserInfo.txt";
+                                    }
+                                    catch (System.UnauthorizedAccessException)
+                                    {
+                                        isAppDir = false;
+                                        if (MessageBox.Show("Unauthorised Access " + defHomeDirectory + "\n\n Continue?", "Denied Access", MessageBoxButton.YesNo, MessageBoxImage.Hand) == MessageBoxResult.No)
+                                        {
+                                            throw new Exception("Unauthorised Access " + defHomeDirectory);
+                                        }
+                                        else
+                                        {
+                                            // If the user answers Yes, only this row is skipped.
+                                            // No aborts the whole import through the outer catch.
+                                            continue;
+                                        }
+                                    }
+                                }
+
+                                dir = path + "\\AppData\\Local\\NavigateSfb\\UserInfo\\";
+                                var file = dir + "UserInfo.txt";
+                                fileName = file + "";
+                                // Each file starts with NewUpdate,1 and then holds one "Key,value"
+                                // pair per line, each ending in CRLF.
+                                var x = "NewUpdate,1\r\n";
+
+                                importFile = colValues[importFileforUserLoginInfoIndexCol];
+                                x += "Importfile," + importFile + "\r\n";
+                                // A missing import file skips the row before anything is written
+                                // for that user.
+                                if (System.IO.File.Exists(importFile) == false)
+                                {
+                                    if (MessageBox.Show("File not exists: \n" + importFile + "\n\n Continue?", "Invalid File Path", MessageBoxButton.YesNo, MessageBoxImage.Hand) == MessageBoxResult.No)
+                                    {
+                                        throw new Exception("File not exists: \n" + importFile);
+                                    }
+                                    else
+                                    {
+                                        continue;
+                                    }
+                                }
+                                string val = colValues[hotDeskNumberIndexCol];
+                                x += "PartnerPhoneHotDeskNumber," + val + "\r\n";
+
+                                val = colValues[hotDeskPinIndexCol];
+                                x += "PartnerPhoneHotDeskCode," + val + "\r\n";
+
+                                val = colValues[softPhoneNumberIndexCol];
+                                x += "SoftPhoneHotDeskNumber," + val + "\r\n";
+
+                                val = colValues[softPhoneHotDeskPinIndexCol];
+                                x += "SoftPhoneHotDeskCode," + val + "\r\n";
+
+                                // fileName is always set just above, so both writes run for every
+                                // accepted row.
+                                if (fileName.Length > 0)
+                                {
+                                    AppendToFile(path, dir, ref fileName, ref x);
+
+                                    if (isAppDir == true)
+                                    {
+                                        AppendToFile(path, directory, ref fileNameAppDir, ref x);
+                                    }
+
+                                    // One accepted row is enough to count the import as valid.
+                                    isUserInfoCsvValid = true;
+                                }
+                            }
+                        }
+                    }
+
+                    if (isUserInfoCsvValid == true)
+                    {
+                        // increment the count if it number is valid
+                        int cpy = int.Parse(m_registryManager.ReadAndCreateRegistryLocalMachineMemberIntType("CountToUseDefaultPreference", 0, false));
+                        cpy = cpy + 1;
+                        m_registryManager.WriteRegistryToLocalMachineSetting("CountToUseDefaultPreference", cpy, false);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new Exception(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// This replaces fileName with exactly str. An existing file is deleted, an empty one is
+        /// created, and then str is appended. If the home directory is missing it returns without
+        /// writing.
+        /// </summary>
+        public void AppendToFile(string windowsUserHomeDirectory, string directory, ref string fileName, ref string str)
+        {
+            // exec records the last step reached, so the error message shows where it failed.
+            int exec = 0;
+            try
+            {
+
+                if (System.IO.Directory.Exists(windowsUserHomeDirectory) == false)
+                {
+                    exec = 1;
+                    return;
+                }
+
+                exec = 2;
+                if (System.IO.Directory.Exists(directory) == false)
+                {
+                    exec = 3;
+                    System.IO.Directory.CreateDirectory(directory);
+                }
+
+                exec = 4;
+                if (System.IO.File.Exists(fileName))
+                {
+                    exec = 5;
+                    System.IO.File.Delete(fileName);
+                }
+
+                exec = 6;
+                FileStream f = new FileStream(fileName, FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
+                exec = 7;
+                StreamWriter streamWriter = new StreamWriter(f);
+                exec = 8;
+                streamWriter.Close();
+                exec = 9;
+                f.Close();
+                exec = 10;
+                FileStream file = new FileStream(fileName, FileMode.Append, System.IO.FileAccess.Write);
+                exec = 11;
+                StreamWriter s = new StreamWriter(file);
+                exec = 12;
+                s.Write(str);
+                exec = 13;
+                s.Close();
+                exec = 14;
+                file.Close();
+                exec = 15;
+            }
+            catch (Exception ex)
+            {
+                // Errors are shown and then swallowed, so the caller still treats the row as
+                // written.
+                MessageBox.Show(ex.Message + "\n" + ex.StackTrace + "\n" + windowsUserHomeDirectory + "\n" + directory + "n", "Exception in AppendToFile: " + exec.ToString(), MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
+        }
+        /// <summary>
+        /// A failure to run the command marks the install as completed and failed, and signals the
+        /// completion event so the waiting worker does not block forever.
+        /// </summary>
+        public void ChangeWorkingDirectoryToInstallation()
+        {
+            string command = "cmd.exe";
+            // %~dp0 is the cmd variable for the folder of the running script.
+            string argument = "/C cd /d \"%~dp0\" ";
+            try
+            {
+                ExecuteCommandlineObject(command, argument, m_exePath, false);
+            }
+            catch (Exception)
+            {
+                m_isInstallationCompleted = true;
+                m_isInstallationFailed = true;
+                this.m_installationCompletedSignalEvent.Set();
+            }
+        }
+
+
+    }
+}
