@@ -143,6 +143,16 @@ namespace NavigateProInstallerExe
                         text = "SAVING_USER_PREFERENCE_NAVIGATE_PRO";
                         SavingUserPreferencesTick.Visibility = System.Windows.Visibility.Visible;
                         ProgressStatus.Value = 15;
+                        // Another version of the client is uninstalled first, and the sequence carries
+                        // on in UNINSTALLING_CURRENT_NAVIGATE_PRO.
+                        if ((m_navigateProInstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_OLD_VERSION ||
+                            m_navigateProInstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_NEWER_VERSION) && m_isUnstalledNavigatePRo == false)
+                        {
+                            m_installationState = Enum_InstallationState.UNINSTALLING_CURRENT_NAVIGATE_PRO;
+                            UnInstallCurrentNavigatePro();
+                            isIterate = true;
+                            break;
+                        }
                         if (m_addPlantronicsSupport == true) // do both uninstall and install
                         {
                             UninstallCurrentNavigatePro.Visibility = System.Windows.Visibility.Visible;
@@ -320,7 +330,8 @@ namespace NavigateProInstallerExe
                     case Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKNativeRuntime:
                         ProgressStatus.Value = 50;
                         // After the SDK work the sequence goes to restoring preferences, and it
-                        // runs straight on because isIterate is false.
+                        // runs straight on because isIterate is false, unless the chosen release is
+                        // installed first below.
                         this.m_installationState = Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_1;
 
                         text = "INSTALLING_PLANTRONICES_SUPPORTS: SpokesNativeRuntime";
@@ -340,6 +351,13 @@ namespace NavigateProInstallerExe
                         InstallingNavigatePro.Visibility = System.Windows.Visibility.Visible;
                         InstallingNavigateProCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
 
+                        if (m_navigateProInstallationStatus != InstallationState.APPLICATION_INSTALLED_IS_UP_TO_DATE_VERSION)
+                        {
+                            this.m_installationState = Enum_InstallationState.INSTALLING_NEW_NAVIGATE_PRO;
+                            InstallNewNavigatePro();
+                            isIterate = true;
+                            break;
+                        }
                         isIterate = false;
                         break;
                     case Enum_InstallationState.INSTALLING_NEW_NAVIGATE_PRO:
@@ -425,8 +443,8 @@ namespace NavigateProInstallerExe
                         else
                         {
                             this.m_installationCompletedSignalEvent.Set();
+                            isIterate = true;
                         }
-                        isIterate = true;
                         break;
 
                     case Enum_InstallationState.INSTALL_USER_LOGIN_INFORMATION:
@@ -925,6 +943,487 @@ namespace NavigateProInstallerExe
                 m_isInstallationCompleted = true;
                 m_isInstallationFailed = true;
                 this.m_installationCompletedSignalEvent.Set();
+            }
+        }
+
+        /// <summary>
+        /// Starts the process with no window. For the sequence it returns at once, and the process's
+        /// exit hands exitCodeHandler its exit code and then calls InstallOnlyPlantronicsSuport, both
+        /// on the UI thread. isWaitForExit waits for the exit instead, with no such call. Throws when
+        /// the process can't start.
+        /// </summary>
+        public void ExecuteCommandlineObject(string command, string argument, string workingDirectory, bool isWaitForExit, Action<int> exitCodeHandler = null)
+        {
+            Process process = new Process();
+            process.StartInfo = new ProcessStartInfo(command, argument);
+            process.StartInfo.WorkingDirectory = workingDirectory;
+            process.StartInfo.UseShellExecute = false;
+            process.StartInfo.CreateNoWindow = true;
+            ProgressString += command + " " + argument + "\n";
+
+            if (isWaitForExit)
+            {
+                process.Start();
+                process.WaitForExit();
+                return;
+            }
+
+            process.EnableRaisingEvents = true;
+            process.Exited += (sender, e) => Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (exitCodeHandler != null)
+                {
+                    exitCodeHandler(process.ExitCode);
+                }
+                InstallOnlyPlantronicsSuport();
+            }));
+            process.Start();
+        }
+
+        public string GetCurrentWorkingDirectory()
+        {
+            return System.IO.Directory.GetCurrentDirectory();
+        }
+
+        public void SetupReferencesToIntallationDirectory()
+        {
+            m_workingdirectory = m_installationFullPathSubDirectory + @"\Installation";
+            m_vs2015SupportDirectory = m_workingdirectory + @"\VS2015Prerequesites";
+            m_plantronicsDirectory = m_workingdirectory + @"\Plantronics";
+            m_userPreferenceFile = m_workingdirectory + @"\Registry_Backup.reg";
+            m_userPreferenceNavigate1File = m_workingdirectory + @"\Registry_Backup_Navigate_1.reg";
+        }
+
+        [Conditional("DEBUG")]
+        public void DebugShowWindowsMessagebox(string text)
+        {
+            MessageBox.Show(text, "Debug: " + m_debugExecSequenceNumber);
+        }
+
+        /// <summary>
+        /// Copies the older product's preferences when NavigatePro has none yet.
+        /// </summary>
+        public void MigrateUserPrefOldNavigateToNavigatePro()
+        {
+            if (m_registryManager.IsNavigate_1_RegistryPathExist() && m_registryManager.IsNavigateProRegistryPathExist() == false)
+            {
+                m_registryManager.CopyUserPrefFromNavigate1ToNavigatePro();
+            }
+        }
+
+        void ExportRegistry(string registryKey, string backupFile)
+        {
+            ExecuteCommandlineObject("reg.exe", "export \"" + registryKey + "\" \"" + backupFile + "\" /y", m_exePath, false);
+        }
+
+        void ImportRegistry(string backupFile, Action<int> exitCodeHandler = null)
+        {
+            ExecuteCommandlineObject("reg.exe", "import \"" + backupFile + "\"", m_exePath, false, exitCodeHandler);
+        }
+
+        public void SaveUsersProfileInNavigate_1()
+        {
+            ExportRegistry(@"HKCU\SOFTWARE\ValvaRen\Navigate", m_userPreferenceNavigate1File);
+        }
+
+        /// <summary>
+        /// The export does not keep the line break at the end of UserPrefIfMac, so whether it has one
+        /// is recorded for DoWork_CompletedInstallation.
+        /// </summary>
+        public void SaveUsersProfileInNavigatePro()
+        {
+            try
+            {
+                m_prefIfMacValueHasNewLine = m_registryManager.ReadRegistry("UserPrefIfMac").EndsWith("\r\n");
+            }
+            catch (Exception)
+            {
+                m_prefIfMacValueHasNewLine = false;
+            }
+            ExportRegistry(@"HKCU\SOFTWARE\ValvaRen\NavigatePro", m_userPreferenceFile);
+        }
+
+        public void RestoreUsersProfileNavigate1()
+        {
+            ImportRegistry(m_userPreferenceNavigate1File);
+        }
+
+        public void RestoreUsersProfileNavigatePro()
+        {
+            ImportRegistry(m_userPreferenceFile, exitCode => m_restoreNewLine = (exitCode == 0));
+        }
+
+        /// <summary>
+        /// Each call uninstalls the SDK component that the state names next, and moves the state on.
+        /// </summary>
+        public void UninstallAllPlantronicsSupport()
+        {
+            switch (m_installationState)
+            {
+                case Enum_InstallationState.START_UNINSTALL_ALL_PLANTRONICS_SUPPORT:
+                    m_installationState = Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKStartup;
+                    UnInstallPlantroniceSupportSpokesSDKStartup();
+                    break;
+                case Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKStartup:
+                    m_installationState = Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKRuntime;
+                    UnInstallPlantroniceSupportSpokesSDKRuntime();
+                    break;
+                case Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKRuntime:
+                    m_installationState = Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKNativeRuntime;
+                    UnInstallPlantroniceSupportSpokesSDKNativeRuntime();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Quiet msiexec /i of an SDK component's installer in m_plantronicsDirectory; installedHandler
+        /// runs when it succeeds.
+        /// </summary>
+        void InstallPlantronicsComponent(string installerFileName, Action installedHandler)
+        {
+            ExecuteCommandlineObject("msiexec.exe", "/i \"" + m_plantronicsDirectory + "\\" + installerFileName + "\" /qn /norestart", m_exePath, false, exitCode =>
+            {
+                if (exitCode == 0)
+                {
+                    installedHandler();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Quiet msiexec /x of a product code. Without a product code there is nothing to run, and the
+        /// sequence carries on as after a command.
+        /// </summary>
+        void UnInstallProduct(string productCode, Action<int> exitCodeHandler = null)
+        {
+            if (productCode.Length == 0)
+            {
+                Dispatcher.BeginInvoke(new Action(InstallOnlyPlantronicsSuport));
+                return;
+            }
+            ExecuteCommandlineObject("msiexec.exe", "/x " + productCode + " /qn /norestart", m_exePath, false, exitCodeHandler);
+        }
+
+        public void InstallPlantroniceSupportSpokesSDKStartup()
+        {
+            InstallPlantronicsComponent(m_plantronics_HUB_SDK_Startup_InstallerFileName, () => m_plantronics_HUB_SDK_Startup_InstallationStatus = InstallationState.APPLICATION_NEW_VERSION_INSTALLED);
+        }
+
+        public void InstallPlantroniceSupportSpokesSDKRuntime()
+        {
+            InstallPlantronicsComponent(m_plantronics_HUB_SDK_RUNTIME_InstallerFileName, () => m_plantronics_HUB_SDK_RUNTIME_InstallationStatus = InstallationState.APPLICATION_NEW_VERSION_INSTALLED);
+        }
+
+        public void InstallPlantroniceSupportSpokesSDKNativeRuntime()
+        {
+            InstallPlantronicsComponent(m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallerFileName, () => m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus = InstallationState.APPLICATION_NEW_VERSION_INSTALLED);
+        }
+
+        public void UnInstallPlantroniceSupportSpokesSDKStartup()
+        {
+            UnInstallProduct(m_plantronics_HUB_SDK_Startup_CurrentInstalledProductCode);
+        }
+
+        public void UnInstallPlantroniceSupportSpokesSDKRuntime()
+        {
+            UnInstallProduct(m_plantronics_HUB_SDK_RUNTIME_CurrentInstalledProductCode);
+        }
+
+        public void UnInstallPlantroniceSupportSpokesSDKNativeRuntime()
+        {
+            UnInstallProduct(m_plantronics_HUB_SDK_NATIVE_RUNTIME_CurrentInstalledProductCode);
+        }
+
+        /// <summary>
+        /// Keeps the installed client's serial, unless -guid gives one, then uninstalls the client.
+        /// </summary>
+        public void UnInstallCurrentNavigatePro()
+        {
+            UninstallCurrentNavigatePro.Visibility = System.Windows.Visibility.Visible;
+            UninstallCurrentNavigateProCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
+            m_installingstatus = "Uninstalling NavigatePro v" + m_navigateProCurrentInstalledVersion + " ...";
+            StatusTextBox.Content = m_installingstatus;
+            if (m_dictionaryCommandLineArgument.ContainsKey("-guid") == false)
+            {
+                try
+                {
+                    m_registryManager.FetchGuidSerialFromXmlFile("GuidSerialNumber", ref m_guidSerial);
+                }
+                catch (FileFormatException)
+                {
+                    m_guidSerial = "";
+                }
+            }
+            UnInstallProduct(m_navigateProCurrentInstalledProductCode, exitCode => m_isUnstalledNavigatePRo = (exitCode == 0));
+        }
+
+        /// <summary>
+        /// Installs the chosen release's client from m_workingdirectory, then writes the serial into
+        /// its install folder.
+        /// </summary>
+        public void InstallNewNavigatePro()
+        {
+            m_installingstatus = "Installing NavigatePro v" + m_navigateProVersion + " ...";
+            StatusTextBox.Content = m_installingstatus;
+            ExecuteCommandlineObject("msiexec.exe", "/i \"" + m_workingdirectory + "\\" + m_navigateProInstallerFileName + "\" /qn /norestart", m_exePath, false, exitCode =>
+            {
+                m_isInstalledNavigatePro = (exitCode == 0);
+                if (m_isInstalledNavigatePro == false)
+                {
+                    m_isInstallationFailed = true;
+                    return;
+                }
+                string guidSerial = "";
+                if (m_dictionaryCommandLineArgument.TryGetValue("-guid", out guidSerial))
+                {
+                    m_guidSerial = guidSerial;
+                }
+                if (m_guidSerial.Length > 0)
+                {
+                    m_registryManager.SaveGuidSerialToXmlFile(m_guidSerial, m_navigateProInstallPath);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Deletes the downloaded zip unless it is kept, then carries the sequence on.
+        /// </summary>
+        public void Cleanup()
+        {
+            if (m_isKeepDownloadedInstallationFile == false)
+            {
+                File.Delete(m_downloadedLocation);
+            }
+            Dispatcher.BeginInvoke(new Action(InstallOnlyPlantronicsSuport));
+        }
+
+        public void LaunchNavigatePro()
+        {
+            Process.Start(m_navigateProExe);
+        }
+
+        public void RefreshIconCache()
+        {
+            ExecuteCommandlineObject("ie4uinit.exe", "-show", m_exePath, true);
+        }
+
+        /// <summary>
+        /// The run, once the window has loaded: the release is chosen and Windows restarts deferred,
+        /// the completion worker and the download start, then the zip is extracted, the installed
+        /// applications detected and the sequence started.
+        /// </summary>
+        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            string userInfoFilename = "";
+            if (m_dictionaryCommandLineArgument.TryGetValue("-userinfo", out userInfoFilename))
+            {
+                m_userInfoFilename = userInfoFilename;
+                m_isInstallUserInfo = true;
+            }
+            string launchNavigatePro = "";
+            if (m_dictionaryCommandLineArgument.TryGetValue("-launch", out launchNavigatePro))
+            {
+                m_isLaunchNavigateProOnCompleteInstallation = (launchNavigatePro != "0");
+            }
+
+            bool isReleaseFound = SetupInstallationVersion();
+
+            if (m_hasUxSettingForDeferRestart)
+            {
+                DeferWindowsRestart();
+            }
+
+            m_isInstallationCompleted = false;
+            BackgroundWorker installationWorker = new BackgroundWorker();
+            installationWorker.DoWork += DoWork_WaitForInstallationComplete;
+            installationWorker.RunWorkerCompleted += DoWork_CompletedInstallation;
+            installationWorker.RunWorkerAsync();
+
+            if (isReleaseFound == false)
+            {
+                // The run ends as a failed download does.
+                m_downloadManager.m_isQuitRequested = true;
+                m_installationCompletedSignalEvent.Set();
+                return;
+            }
+
+            m_downloadManager.DownloadNavigateProZip();
+
+            Task.Run(() =>
+            {
+                m_downloadCompletedSignalEvent.WaitOne();
+                try
+                {
+                    m_zipManager.ExtractNavigateProZip();
+                    Dispatcher.BeginInvoke(new Action(StartInstallationSequence));
+                }
+                catch (Exception ex)
+                {
+                    // A zip that can't be extracted ends the run as a failed download does.
+                    ProgressString += ex.Message + "\n";
+                    m_downloadManager.m_isQuitRequested = true;
+                    m_installationCompletedSignalEvent.Set();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Picks the release of the -version option, or the newest, from the four parallel lists.
+        /// Returns false when the release is not in them.
+        /// </summary>
+        bool SetupInstallationVersion()
+        {
+            int index = 1;
+            string version = "";
+            if (m_dictionaryCommandLineArgument.TryGetValue("-version", out version))
+            {
+                index = m_versionToBeInstalled.IndexOf(version);
+                if (index < 1)
+                {
+                    ConsoleWriteError("Version " + version + " is not a release of this installer");
+                    ProgressString += "Version " + version + " is not a release of this installer\n";
+                    return false;
+                }
+            }
+
+            m_downloadFileName = m_listDownloadFileName[index];
+            m_downloadAddress = m_webSiteAddress + m_downloadFileName;
+            m_downloadedLocation = m_downloadFolder + m_downloadFileName;
+            m_installationSubDirectory = m_listDowndedInstallationSubDirectory[index];
+            m_installationFullPathSubDirectory = m_extractWhereTo + m_installationSubDirectory;
+            SetupReferencesToIntallationDirectory();
+            m_navigateProVersion = m_versionToBeInstalled[index];
+            m_prevOffcialReleaseVersion = m_navigateProVersion;
+            m_prevInternalReleaseVersion = m_versionInternalVersionDetail[index];
+            return true;
+        }
+
+        public bool HasUxSettingsDeferRestartRegisteryAttributes()
+        {
+            try
+            {
+                m_registryManager.ReadRegistrFromUxSetting("ActiveHoursStart", false);
+                m_registryManager.ReadRegistrFromUxSetting("ActiveHoursEnd", false);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the active hours and sets them around the current hour, so that Windows does not
+        /// restart during the installation.
+        /// </summary>
+        void DeferWindowsRestart()
+        {
+            m_activeHoursStart = int.Parse(m_registryManager.ReadRegistrFromUxSetting("ActiveHoursStart", false));
+            m_activeHoursEnd = int.Parse(m_registryManager.ReadRegistrFromUxSetting("ActiveHoursEnd", false));
+            int hour = DateTime.Now.Hour;
+            m_registryManager.WriteRegistryToUxSetting("ActiveHoursStart", (hour + 23) % 24, false);
+            m_registryManager.WriteRegistryToUxSetting("ActiveHoursEnd", (hour + 11) % 24, false);
+        }
+
+        /// <summary>
+        /// Writes the kept active hours back; does nothing while they are not kept.
+        /// </summary>
+        public void AllowWindowsRestart()
+        {
+            if (m_activeHoursStart != -1 && m_activeHoursEnd != -1)
+            {
+                m_registryManager.WriteRegistryToUxSetting("ActiveHoursStart", m_activeHoursStart, false);
+                m_registryManager.WriteRegistryToUxSetting("ActiveHoursEnd", m_activeHoursEnd, false);
+            }
+        }
+
+        InstallationState GetInstallationState(string installedVersion, string version)
+        {
+            if (string.IsNullOrEmpty(installedVersion))
+            {
+                return InstallationState.APPLICATION_NOT_INSTALLED;
+            }
+            return m_registryManager.CompareVersion(installedVersion, version);
+        }
+
+        /// <summary>
+        /// Finds the installed client and SDK components in the Uninstall keys and compares each with
+        /// the version this run installs.
+        /// </summary>
+        void ValidateInstalledApplications()
+        {
+            m_navigateProCurrentInstalledVersion = m_registryManager.GetVersion(m_navigateProDisplayName, false, m_navigateProCurrentInstalledProductCodeSearchStr, false, ref m_navigateProCurrentInstalledProductCode);
+            m_navigateProInstallationStatus = GetInstallationState(m_navigateProCurrentInstalledVersion, m_navigateProVersion);
+
+            m_plantronics_HUB_SDK_Startup_CurrentInstalledVersion = m_registryManager.GetVersion(m_plantronics_HUB_SDK_Startup_DisplayName, false, m_plantronics_HUB_SDK_Startup_CurrentInstalledProductCodeSearchStr, false, ref m_plantronics_HUB_SDK_Startup_CurrentInstalledProductCode);
+            m_plantronics_HUB_SDK_Startup_InstallationStatus = GetInstallationState(m_plantronics_HUB_SDK_Startup_CurrentInstalledVersion, m_plantronicsSupportVersion);
+
+            m_plantronics_HUB_SDK_RUNTIME_CurrentInstalledVersion = m_registryManager.GetVersion(m_plantronics_HUB_SDK_RUNTIME_DisplayName, false, m_plantronics_HUB_SDK_RUNTIME_CurrentInstalledProductCodeSearchStr, false, ref m_plantronics_HUB_SDK_RUNTIME_CurrentInstalledProductCode);
+            m_plantronics_HUB_SDK_RUNTIME_InstallationStatus = GetInstallationState(m_plantronics_HUB_SDK_RUNTIME_CurrentInstalledVersion, m_plantronicsSupportVersion);
+
+            m_plantronics_HUB_SDK_NATIVE_RUNTIME_CurrentInstalledVersion = m_registryManager.GetVersion(m_plantronics_HUB_SDK_NATIVE_RUNTIME_DisplayName, false, m_plantronics_HUB_SDK_NATIVE_RUNTIME_CurrentInstalledProductCodeSearchStr, false, ref m_plantronics_HUB_SDK_NATIVE_RUNTIME_CurrentInstalledProductCode);
+            m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus = GetInstallationState(m_plantronics_HUB_SDK_NATIVE_RUNTIME_CurrentInstalledVersion, m_plantronicsSupportVersion);
+
+            m_waitForValidateInstalledApplicationEvent.Set();
+
+            if (m_isShowUninstalledComp)
+            {
+                string uninstalledComponents = "";
+                if (m_navigateProInstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
+                {
+                    uninstalledComponents += m_navigateProDisplayName + "\n";
+                }
+                if (m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
+                {
+                    uninstalledComponents += m_plantronics_HUB_SDK_Startup_DisplayName + "\n";
+                }
+                if (m_plantronics_HUB_SDK_RUNTIME_InstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
+                {
+                    uninstalledComponents += m_plantronics_HUB_SDK_RUNTIME_DisplayName + "\n";
+                }
+                if (m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
+                {
+                    uninstalledComponents += m_plantronics_HUB_SDK_NATIVE_RUNTIME_DisplayName + "\n";
+                }
+                if (uninstalledComponents.Length > 0)
+                {
+                    MessageBox.Show(uninstalledComponents, "Components not installed", MessageBoxButton.OK, MessageBoxImage.Information);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Headset setup runs only for a command-line install, which starts by uninstalling the SDK
+        /// components; interactive and -auto runs start with the installation.
+        /// </summary>
+        void StartInstallationSequence()
+        {
+            ValidateInstalledApplications();
+            if (m_installFromCommandline)
+            {
+                m_addPlantronicsSupport = m_isPlantronicesHeadSupport;
+                m_removePlantronicsSupport = !m_isPlantronicesHeadSupport;
+                m_installationState = Enum_InstallationState.START_UNINSTALL_ALL_PLANTRONICS_SUPPORT;
+            }
+            else
+            {
+                m_installationState = Enum_InstallationState.START_INSTALLATION;
+            }
+            InstallOnlyPlantronicsSuport();
+        }
+
+        /// <summary>
+        /// Cancels the download while it runs; closes the installer once the run has completed.
+        /// </summary>
+        private void CancelInstallButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (m_isInstallationCompleted)
+            {
+                Close();
+            }
+            else if (m_installationState == Enum_InstallationState.DOWNLOADING_INSTALLATION_FILE)
+            {
+                m_downloadManager.CancelDownload();
             }
         }
 

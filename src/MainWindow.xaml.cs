@@ -18,6 +18,8 @@ using System.Threading;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Security.Principal;
 
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
@@ -84,7 +86,6 @@ namespace NavigateProInstallerExe
 "NavigatePro.1.1.3.61.zip",
 "NavigatePro.1.1.3.60.zip",
 "NavigatePro.1.1.3.59.zip",
-"NavigatePro.1.1.3.58.zip",
 "NavigatePro.1.1.3.58.zip",
 "NavigatePro.1.1.3.57.zip",
 "NavigatePro.1.1.3.56.zip",
@@ -788,7 +789,6 @@ namespace NavigateProInstallerExe
 "Internal v47",
 "Internal v47",
 "Internal v47",
-"Internal v47",
 "Internal v888",
 "Internal v47",
 "Internal v47",
@@ -821,18 +821,28 @@ namespace NavigateProInstallerExe
         } ;
 
         /// <summary>
-        /// These are set once, from the field values as they stand when the object is created.
+        /// The address the release zips are downloaded from: the WebSiteAddress setting of App.config.
         /// </summary>
-        string m_downloadAddress = m_webSiteAddress + m_downloadFileName;
-        string m_downloadedLocation = m_downloadFolder + m_downloadFileName;
+        static string m_webSiteAddress = System.Configuration.ConfigurationManager.AppSettings["WebSiteAddress"];
+        // the program's own folder
+        static string m_downloadFolder = AppDomain.CurrentDomain.BaseDirectory;
+        // the newest release of m_listDownloadFileName
+        static string m_downloadFileName = "NavigatePro.1.1.4.8.zip";
 
-        string m_extractWhereTo = m_downloadFolder;
+        /// <summary>
+        /// These start from the field values as they stand when the object is created; the release
+        /// choice sets them again.
+        /// </summary>
+        public string m_downloadAddress = m_webSiteAddress + m_downloadFileName;
+        public string m_downloadedLocation = m_downloadFolder + m_downloadFileName;
+
+        public string m_extractWhereTo = m_downloadFolder;
         /// <summary>
         /// Placeholder folder name; the constructor joins it to the extraction folder to build
         /// m_installationFullPathSubDirectory and the paths derived from it.
         /// </summary>
         string m_installationSubDirectory = "Navigate Pro v1-0-0-30 (Internal v44)";
-        string m_installationFullPathSubDirectory = "D:\\download_test\\Navigate Pro v1-0-0-30 (Internal v44)";
+        public string m_installationFullPathSubDirectory = "D:\\download_test\\Navigate Pro v1-0-0-30 (Internal v44)";
 
         /// <summary>
         /// Default install location of the client; m_navigateProExe points at the executable inside
@@ -920,6 +930,146 @@ namespace NavigateProInstallerExe
         /// Per-user local application data folder, read once when the window is created.
         /// </summary>
         string m_userLocalDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+
+        // -output file: the names of the log and error files
+        const string m_outputLogFileName = "NavigateProInstaller.log";
+        const string m_errorLogFileName = "NavigateProInstaller_Error.log";
+
+        // Backup of the Navigate 1 preferences, beside m_userPreferenceFile
+        string m_userPreferenceNavigate1File = "";
+
+        // Display names in the Uninstall keys, and the installers in the release's Installation folder
+        const string m_navigateProDisplayName = "Navigate Pro";
+        const string m_navigateProInstallerFileName = "Navigate Pro.msi";
+        const string m_plantronics_HUB_SDK_Startup_DisplayName = "Plantronics Hub SDK Startup";
+        const string m_plantronics_HUB_SDK_RUNTIME_DisplayName = "Plantronics Hub SDK Runtime";
+        const string m_plantronics_HUB_SDK_NATIVE_RUNTIME_DisplayName = "Plantronics Hub SDK Native Runtime";
+        const string m_plantronics_HUB_SDK_Startup_InstallerFileName = "SpokesSDKStartup.msi";
+        const string m_plantronics_HUB_SDK_RUNTIME_InstallerFileName = "SpokesSDKRuntime.msi";
+        const string m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallerFileName = "SpokesSDKNativeRuntime.msi";
+        // The SDK components' version that this installer brings
+        const string m_plantronicsSupportVersion = "3.24.53524.36336";
+
+        InstallationState m_navigateProInstallationStatus = InstallationState.APPLICATION_UNKNOWN_STATE;
+        InstallationState m_plantronics_HUB_SDK_Startup_InstallationStatus = InstallationState.APPLICATION_UNKNOWN_STATE;
+        InstallationState m_plantronics_HUB_SDK_RUNTIME_InstallationStatus = InstallationState.APPLICATION_UNKNOWN_STATE;
+        InstallationState m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus = InstallationState.APPLICATION_UNKNOWN_STATE;
+
+        internal RegistryManager m_registryManager;
+        internal DownloadManager m_downloadManager;
+        ZipManager m_zipManager;
+        KeysMonitor m_keysMonitor;
+        MainWindow m_mainWindow;
+
+        public Enum_InstallationState m_installationState = Enum_InstallationState.IDLE;
+
+        public ManualResetEvent m_installationCompletedSignalEvent;
+        public ManualResetEvent m_downloadCompletedSignalEvent;
+        ManualResetEvent m_waitForValidateInstalledApplicationEvent;
+        ManualResetEvent m_waitForNavigateProToQuitEvent;
+
+        int m_debugExecSequenceNumber = 0;
+        string m_exePath = "";
+
+        // command line
+        bool m_isFirstInstance = true;
+        bool m_isAutoInstall = false;
+        bool m_installFromCommandline = false;
+        bool m_isOutputToLogFile = false;
+        bool m_isOutputToConsole = false;
+        bool m_isHelpEnteredCommandLineArg = false;
+        bool m_isErrorHelpEnteredCommandLineArg = false;
+        // -1 attaches to the parent's console until -parentProcessId names the process to attach to
+        int m_parentProcessHandle = -1;
+
+        bool m_isServerPlatform = false;
+        bool m_wasPrevInstalledCompleted = true;
+        bool m_isPlantronicesHeadSupport = false;
+        bool m_isPlantronicsInstalled = false;
+        bool m_isShowUninstalledComp = false;
+        bool m_addPlantronicsSupport = false;
+        bool m_removePlantronicsSupport = false;
+        bool m_isInstalledPlantronics = false;
+        bool m_isUnstalledNavigatePRo = false;
+        bool m_isInstalledNavigatePro = false;
+        bool m_isInstallationFailed = false;
+        bool m_isInstallUserInfo = false;
+        bool m_restoreNewLine = false;
+        bool m_prefIfMacValueHasNewLine = false;
+
+        public enum Enum_InstallationState
+        {
+            IDLE,
+            DOWNLOADING_INSTALLATION_FILE,
+            DOWNLOADING_INSTALLATION_FILE_DONE,
+            START_UNINSTALL_ALL_PLANTRONICS_SUPPORT,
+            UNINSTALLING_PLANTRONICES_SpokesSDKStartup,
+            UNINSTALLING_PLANTRONICES_SpokesSDKRuntime,
+            UNINSTALLING_PLANTRONICES_SpokesSDKNativeRuntime,
+            START_INSTALLATION,
+            CHANGE_TO_INSTALLATION_DIRECTORY,
+            SAVING_USER_PREFERENCE_NAVIGATE_1,
+            SAVING_USER_PREFERENCE_NAVIGATE_PRO,
+            UNINSTALLING_CURRENT_NAVIGATE_PRO,
+            INSTALLING_PLANTRONICES_SpokesSDKStartup,
+            INSTALLING_PLANTRONICES_SpokesSDKRuntime,
+            INSTALLING_PLANTRONICES_SpokesSDKNativeRuntime,
+            INSTALLING_NEW_NAVIGATE_PRO,
+            RESTORING_USER_PREFEFERNCES_NAVIGATE_1,
+            RESTORING_USER_PREFEFERNCES_NAVIGATE_PRO,
+            CLEANING_UP,
+            INSTALL_USER_LOGIN_INFORMATION,
+            LAUNCH_NAVIGATE_PRO
+        }
+
+        public enum InstallationState
+        {
+            APPLICATION_UNKNOWN_STATE,
+            APPLICATION_NOT_INSTALLED,
+            APPLICATION_INSTALLED_IS_OLD_VERSION,
+            APPLICATION_INSTALLED_IS_UP_TO_DATE_VERSION,
+            APPLICATION_INSTALLED_IS_NEWER_VERSION,
+            APPLICATION_NEW_VERSION_INSTALLED
+        }
+
+        // The values are the exit codes the installer ends with
+        enum ErrorCode
+        {
+            NO_ADMIN_PRIVILEGE_TO_MAKE_CHANGE = 4,
+            FAIL_IN_DOWNLOADING_INSTALLATION_FILE = 5,
+            INSTALLATION_FAILED = 6
+        }
+
+        string m_progressString = "";
+        // The installation log, shown in the window
+        public string ProgressString
+        {
+            get { return m_progressString; }
+            set
+            {
+                m_progressString = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        [DllImport("shlwapi.dll", EntryPoint = "#437")]
+        static extern bool IsOS(int os);
+        const int OS_ANYSERVER = 29;
+
+        [DllImport("user32.dll")]
+        static extern void keybd_event(byte bVk, byte bScan, uint dwFlags, int dwExtraInfo);
+        const byte VK_RETURN = 0x0D;
+        const byte KEYBOARD_HW_SCAN_CODE = 0x1C;
+
+        [DllImport("kernel32.dll")]
+        static extern bool AttachConsole(int dwProcessId);
 
 
         public MainWindow()
@@ -1136,6 +1286,13 @@ namespace NavigateProInstallerExe
             m_wasPrevInstalledCompleted = (tmpReg == "1" ? false : true);
 
 
+            string plantronicsSupport = "";
+            // -plantronics 1|0 is written before the value is read below.
+            if (m_dictionaryCommandLineArgument.TryGetValue("-plantronics", out plantronicsSupport))
+            {
+                m_registryManager.WriteRegistry("PlantronicsHeadsetSupportEnable", plantronicsSupport == "0" ? 0 : 1);
+            }
+
             tmpReg = m_registryManager.ReadAndCreateRegistryMemberIntType("PlantronicsHeadsetSupportEnable", 0);
             // Headset support is on for any stored value other than "0", and the installed flag
             // starts out equal to it.
@@ -1168,10 +1325,7 @@ namespace NavigateProInstallerExe
             // v1-0-0-30 (Internal v44)\Installation\Plantronics".
             m_installationFullPathSubDirectory = m_extractWhereTo + m_installationSubDirectory;
 
-            m_workingdirectory = m_installationFullPathSubDirectory + @"\Installation";
-            m_vs2015SupportDirectory = m_workingdirectory + @"\VS2015Prerequesites";
-            m_plantronicsDirectory = m_workingdirectory + @"\Plantronics";
-            m_userPreferenceFile = m_workingdirectory + @"\Registry_Backup.reg";
+            SetupReferencesToIntallationDirectory();
 
             m_registryManager = new RegistryManager(this);
 
@@ -1189,6 +1343,181 @@ namespace NavigateProInstallerExe
 
             InitializeComponent();
             
+        }
+
+        /// <summary>
+        /// Fills the dictionary with the program's arguments: each "-key" with the word after it as its
+        /// value, or "" when that word is another key. Returns true when the user gave any.
+        /// </summary>
+        bool GetCommandLineArguments(ref Dictionary<string, string> dictionaryCommandLineArgument)
+        {
+            string[] executionArgArray = Environment.GetCommandLineArgs();
+            // index 0 is the exe's name
+            for (int i = 1; i < executionArgArray.Length; i++)
+            {
+                if (executionArgArray[i].StartsWith("-"))
+                {
+                    bool hasValue = (i + 1 < executionArgArray.Length) && !executionArgArray[i + 1].StartsWith("-");
+                    dictionaryCommandLineArgument[executionArgArray[i]] = hasValue ? executionArgArray[i + 1] : "";
+                }
+            }
+
+            m_isHelpEnteredCommandLineArg = dictionaryCommandLineArgument.ContainsKey("-help");
+            m_isErrorHelpEnteredCommandLineArg = dictionaryCommandLineArgument.ContainsKey("-errorhelp");
+
+            return executionArgArray.Length > 1;
+        }
+
+        /// <summary>
+        /// Writes the options to the console of the shell that started the installer, attaching to it
+        /// first unless isConsoleAttached says it is attached already.
+        /// </summary>
+        void ShowHelpInConsole(bool isConsoleAttached)
+        {
+            if (!isConsoleAttached)
+            {
+                AttachToParentConsole(m_parentProcessHandle);
+            }
+            ConsoleWriteOutput("NavigateProInstallerExe.exe [options]");
+            ConsoleWriteOutput("  -help                 shows these options");
+            ConsoleWriteOutput("  -errorhelp            shows the exit codes");
+            ConsoleWriteOutput("  -auto                 installs, then launches NavigatePro without asking");
+            ConsoleWriteOutput("  -output console|file  writes the output to this console, or to log files in "
+                + GetLogFilePath(""));
+            ConsoleWriteOutput("  -version <release>    installs that release, for example 1.1.4.8 (default: the newest)");
+            ConsoleWriteOutput("  -plantronics 1|0      installs (1) or removes (0) the Plantronics headsets support");
+            ConsoleWriteOutput("  -userinfo <csv file>  installs the Windows users' login information from the file");
+            ConsoleWriteOutput("  -guid <serial>        the serial written for the installed NavigatePro");
+            ConsoleWriteOutput("  -launch 0|1           launches NavigatePro when the installation completes (default: 1)");
+        }
+
+        void ShowErrorCodesToConsole(bool isConsoleAttached)
+        {
+            if (!isConsoleAttached)
+            {
+                AttachToParentConsole(m_parentProcessHandle);
+            }
+            ConsoleWriteOutput("Exit codes:");
+            ConsoleWriteOutput("  0 - success");
+            foreach (ErrorCode errorCode in Enum.GetValues(typeof(ErrorCode)))
+            {
+                ConsoleWriteOutput("  " + (int)errorCode + " - " + errorCode.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Attaches to the console of that process (-1 is the parent), so that Console output
+        /// reaches it.
+        /// </summary>
+        void AttachToParentConsole(int processId)
+        {
+            AttachConsole(processId);
+        }
+
+        void ConsoleWriteOutput(string text)
+        {
+            Console.Out.WriteLine(text);
+        }
+
+        void ConsoleWriteError(string text)
+        {
+            Console.Error.WriteLine(text);
+        }
+
+        string GetLogFilePath(string fileName)
+        {
+            return m_userLocalDirectory + @"\NavigateSfb\InstallerLogs\" + fileName;
+        }
+
+        void CleanupLogAndErrorFiles()
+        {
+            if (Directory.Exists(GetLogFilePath("")))
+            {
+                File.Delete(GetLogFilePath(m_outputLogFileName));
+                File.Delete(GetLogFilePath(m_errorLogFileName));
+            }
+        }
+
+        /// <summary>
+        /// -output file: Console.Out and Console.Error are written to the log and error files, each
+        /// line flushed as it is written.
+        /// </summary>
+        void SetupConsoleOutputAndErrorFileLog()
+        {
+            Directory.CreateDirectory(GetLogFilePath(""));
+            Console.SetOut(new StreamWriter(GetLogFilePath(m_outputLogFileName), true) { AutoFlush = true });
+            Console.SetError(new StreamWriter(GetLogFilePath(m_errorLogFileName), true) { AutoFlush = true });
+        }
+
+        bool HasAdministrativeRight()
+        {
+            return new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
+        }
+
+        /// <summary>
+        /// The process that started this one, or null when it can't be found.
+        /// </summary>
+        Process GetParentProcess()
+        {
+            try
+            {
+                using (ManagementObject process = new ManagementObject("Win32_Process.Handle='" + Process.GetCurrentProcess().Id + "'"))
+                {
+                    process.Get();
+                    return Process.GetProcessById(Convert.ToInt32(process["ParentProcessId"]));
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Starts this exe again, elevated, with newArguments followed by the user's own options.
+        /// Returns false when elevation was refused or failed.
+        /// </summary>
+        bool ForceRunAsAdministrator(string newArguments)
+        {
+            IEnumerable<string> userArguments = Environment.GetCommandLineArgs().Skip(1).Select(arg => arg.Contains(" ") ? "\"" + arg + "\"" : arg);
+            ProcessStartInfo startInfo = new ProcessStartInfo(Assembly.GetEntryAssembly().Location, newArguments + " " + string.Join(" ", userArguments));
+            startInfo.UseShellExecute = true;
+            startInfo.Verb = "runas";
+            try
+            {
+                Process.Start(startInfo);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// When the client runs, asks the user to close it: yes ends it and waits until it has
+        /// exited, no ends the installer.
+        /// </summary>
+        void HandleNavigateProRunning()
+        {
+            Process[] navigateProProcesses = Process.GetProcessesByName(System.IO.Path.GetFileNameWithoutExtension(m_navigateProExe));
+            if (navigateProProcesses.Length == 0)
+            {
+                return;
+            }
+            if (System.Windows.MessageBox.Show("NavigatePro is running and has to be closed for the installation.\n\nClose NavigatePro now?",
+                "NavigatePro is running", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+            {
+                foreach (Process navigateProProcess in navigateProProcesses)
+                {
+                    navigateProProcess.Kill();
+                    navigateProProcess.WaitForExit();
+                }
+            }
+            else
+            {
+                Environment.Exit((int)ErrorCode.INSTALLATION_FAILED);
+            }
         }
     }
 }
