@@ -1076,12 +1076,20 @@ namespace NavigateProInstallerExe
         }
 
         /// <summary>
-        /// Quiet msiexec /i of an SDK component's installer in m_plantronicsDirectory; installedHandler
-        /// runs when it succeeds.
+        /// Runs msiexec quietly, without restarting Windows, for the sequence.
+        /// </summary>
+        void ExecuteMsiexec(string argument, Action<int> exitCodeHandler)
+        {
+            ExecuteCommandlineObject("msiexec.exe", argument + " /qn /norestart", m_exePath, false, exitCodeHandler);
+        }
+
+        /// <summary>
+        /// msiexec /i of an SDK component's installer in m_plantronicsDirectory; installedHandler runs
+        /// when it succeeds.
         /// </summary>
         void InstallPlantronicsComponent(string installerFileName, Action installedHandler)
         {
-            ExecuteCommandlineObject("msiexec.exe", "/i \"" + m_plantronicsDirectory + "\\" + installerFileName + "\" /qn /norestart", m_exePath, false, exitCode =>
+            ExecuteMsiexec("/i \"" + m_plantronicsDirectory + "\\" + installerFileName + "\"", exitCode =>
             {
                 if (exitCode == 0)
                 {
@@ -1091,7 +1099,7 @@ namespace NavigateProInstallerExe
         }
 
         /// <summary>
-        /// Quiet msiexec /x of a product code. Without a product code there is nothing to run, and the
+        /// msiexec /x of a product code. Without a product code there is nothing to run, and the
         /// sequence carries on as after a command.
         /// </summary>
         void UnInstallProduct(string productCode, Action<int> exitCodeHandler = null)
@@ -1101,7 +1109,7 @@ namespace NavigateProInstallerExe
                 Dispatcher.BeginInvoke(new Action(InstallOnlyPlantronicsSuport));
                 return;
             }
-            ExecuteCommandlineObject("msiexec.exe", "/x " + productCode + " /qn /norestart", m_exePath, false, exitCodeHandler);
+            ExecuteMsiexec("/x " + productCode, exitCodeHandler);
         }
 
         public void InstallPlantroniceSupportSpokesSDKStartup()
@@ -1165,7 +1173,7 @@ namespace NavigateProInstallerExe
         {
             m_installingstatus = "Installing NavigatePro v" + m_navigateProVersion + " ...";
             StatusTextBox.Content = m_installingstatus;
-            ExecuteCommandlineObject("msiexec.exe", "/i \"" + m_workingdirectory + "\\" + m_navigateProInstallerFileName + "\" /qn /norestart", m_exePath, false, exitCode =>
+            ExecuteMsiexec("/i \"" + m_workingdirectory + "\\" + m_navigateProInstallerFileName + "\"", exitCode =>
             {
                 m_isInstalledNavigatePro = (exitCode == 0);
                 if (m_isInstalledNavigatePro == false)
@@ -1280,8 +1288,9 @@ namespace NavigateProInstallerExe
                 index = m_versionToBeInstalled.IndexOf(version);
                 if (index < 1)
                 {
-                    ConsoleWriteError("Version " + version + " is not a release of this installer");
-                    ProgressString += "Version " + version + " is not a release of this installer\n";
+                    string versionError = "Version " + version + " is not a release of this installer";
+                    ConsoleWriteError(versionError);
+                    ProgressString += versionError + "\n";
                     return false;
                 }
             }
