@@ -188,6 +188,7 @@ namespace NavigateProInstallerExe
                         }
                         else if (m_removePlantronicsSupport == true) // do only uninstall and install
                         {
+                            m_installationState = Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKStartup;
                             if (m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED ||
                                 m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NEW_VERSION_INSTALLED)
                             {
