@@ -189,7 +189,7 @@ namespace NavigateProInstallerExe
                         else if (m_removePlantronicsSupport == true) // do only uninstall and install
                         {
                             m_installationState = Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKStartup;
-                            if (m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED ||
+                            if (m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED &&
                                 m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NEW_VERSION_INSTALLED)
                             {
                                 m_installingstatus = "Uninstalling Plantronics Hub headsets support ...";
@@ -246,7 +246,7 @@ namespace NavigateProInstallerExe
                         }
                         else if (m_removePlantronicsSupport == true) // do only uninstall
                         {
-                            if (m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED ||
+                            if (m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED &&
                                 m_plantronics_HUB_SDK_Startup_InstallationStatus != InstallationState.APPLICATION_NEW_VERSION_INSTALLED)
                             {
                                 m_installingstatus = "Uninstalling HUB_SDK_Startup Plantronics Hub headsets support ...";
@@ -285,7 +285,7 @@ namespace NavigateProInstallerExe
                         }
                         else if (m_removePlantronicsSupport == true)
                         {
-                            if (m_plantronics_HUB_SDK_RUNTIME_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED ||
+                            if (m_plantronics_HUB_SDK_RUNTIME_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED &&
                                 m_plantronics_HUB_SDK_RUNTIME_InstallationStatus != InstallationState.APPLICATION_NEW_VERSION_INSTALLED)
                             {
                                 m_installingstatus = "Uninstalling HUB_SDK_RUNTIME Plantronics headsets Hub SDK Runtime support ...";
@@ -317,7 +317,7 @@ namespace NavigateProInstallerExe
                         }
                         else if (m_removePlantronicsSupport == true)
                         {
-                            if (m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED ||
+                            if (m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus != InstallationState.APPLICATION_NOT_INSTALLED &&
                                 m_plantronics_HUB_SDK_NATIVE_RUNTIME_InstallationStatus != InstallationState.APPLICATION_NEW_VERSION_INSTALLED)
                             {
                                 m_installingstatus = "Uninstalling HUB_SDK_NATIVE_RUNTIME Plantronics headsets Spokes SDK Native Runtime support ...";
@@ -531,13 +531,13 @@ namespace NavigateProInstallerExe
                 System.Environment.Exit(5);
 
             }
-            // From the command line the process always exits with 0 after this block, and
-            // "Installation success" is written even if m_isInstallationFailed is set.
+            // From the command line the process exits after this block: with 0 and "Installation
+            // success", or with INSTALLATION_FAILED when m_isInstallationFailed is set.
             if (m_installFromCommandline == true)
             {
-                ConsoleWriteOutput("Installation success");
                 if (m_isInstallationFailed == false)
                 {
+                    ConsoleWriteOutput("Installation success");
                     // The icon cache refresh and launch happen only in the first instance.
                     if (m_isFirstInstance)
                     {
@@ -550,8 +550,12 @@ namespace NavigateProInstallerExe
                         }
                     }
                 }
+                else
+                {
+                    ConsoleWriteError(ErrorCode.INSTALLATION_FAILED.ToString());
+                }
                 keybd_event(VK_RETURN, 0, 1, 0);
-                System.Environment.Exit(0);
+                System.Environment.Exit(m_isInstallationFailed ? (int)ErrorCode.INSTALLATION_FAILED : 0);
             }
             else
             {
@@ -671,7 +675,7 @@ namespace NavigateProInstallerExe
                     try
                     {
                         // If ReadAllLines fails, for example because the file is held open, it is
-                        // read again with FileShare.ReadWrite into the fixed-size array.
+                        // read again with FileShare.ReadWrite into the array, which grows as needed.
                         lines = System.IO.File.ReadAllLines(filename);
                     }
                     catch (Exception)
@@ -686,6 +690,10 @@ namespace NavigateProInstallerExe
                                     int k = 0;
                                     while ((line = file.ReadLine()) != null)
                                     {
+                                        if (k == lines.Length)
+                                        {
+                                            Array.Resize(ref lines, lines.Length * 2);
+                                        }
                                         lines[k] = line;
                                         k++;
                                     }

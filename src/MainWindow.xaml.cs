@@ -1142,7 +1142,7 @@ namespace NavigateProInstallerExe
                 return;
             }
 
-            // Created here because the first-instance branch below reads and writes registry
+            // Created here because the lines below read and write registry
             // values before the rest of the setup runs.
             m_registryManager = new RegistryManager(this);
 
@@ -1241,29 +1241,6 @@ namespace NavigateProInstallerExe
                     else
                     {
 
-                        if (m_isFirstInstance)
-                        {
-                            // Any stored value other than "0" counts as multiple instances
-                            // allowed; the value is created as 0 when it is missing.
-                            bool hasMultipleInstance = (m_registryManager.ReadAndCreateRegistryLocalMachineMemberIntType("MultipleInstances", 0, false) == "0" ? false : true);
-                            // Server platforms always end up with MultipleInstances set to 1 and
-                            // all others with 0; the value is only written when it differs.
-                            if (m_isServerPlatform)
-                            {
-                                if (!hasMultipleInstance)
-                                {                                                           
-                                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", (int)(1), false);
-                                }
-                            }
-                            else
-                            {
-                                if (hasMultipleInstance)
-                                {
-                                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", (int)(0), false);
-                                }
-                            }
-                        }
-
                         // After the elevated copy is started, this unelevated copy shuts down so
                         // that only one installer carries on.
                         System.Windows.Application.Current.Shutdown();
@@ -1274,6 +1251,27 @@ namespace NavigateProInstallerExe
             } // if m_isFirstInstance { }
 
             // then the installer has administration right
+
+            // Set here, not in the unelevated first instance, which can't write the local machine's
+            // registry. Any stored value other than "0" counts as multiple instances allowed; the
+            // value is created as 0 when it is missing.
+            bool hasMultipleInstance = (m_registryManager.ReadAndCreateRegistryLocalMachineMemberIntType("MultipleInstances", 0, false) == "0" ? false : true);
+            // Server platforms always end up with MultipleInstances set to 1 and
+            // all others with 0; the value is only written when it differs.
+            if (m_isServerPlatform)
+            {
+                if (!hasMultipleInstance)
+                {                                                           
+                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", (int)(1), false);
+                }
+            }
+            else
+            {
+                if (hasMultipleInstance)
+                {
+                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", (int)(0), false);
+                }
+            }
 
             MigrateUserPrefOldNavigateToNavigatePro();
 

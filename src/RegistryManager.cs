@@ -196,7 +196,7 @@ namespace NavigateProInstallerExe
                     bool res;
                     string UninstallString = (string)subkey.GetValue("UninstallString");
                     string res2 = productCodeSearchStr;
-                    if (UninstallString.Contains(res2))
+                    if (UninstallString != null && UninstallString.Contains(res2))
                     {
                         res = true;
                     }
@@ -318,13 +318,11 @@ namespace NavigateProInstallerExe
             Microsoft.Win32.RegistryKey navigate1_UserPrefKey = subkeyRoot.OpenSubKey(m_navigate_1_UserPrefRegistryPath);
             if (navigate1_UserPrefKey != null)
             {
-                Microsoft.Win32.RegistryKey navigatePro_UserPrefKey = subkeyRoot.OpenSubKey(m_navigateProUserPrefRegistryPath); ;
+                Microsoft.Win32.RegistryKey navigatePro_UserPrefKey = subkeyRoot.OpenSubKey(m_navigateProUserPrefRegistryPath, true); ;
 
                 if (navigatePro_UserPrefKey == null)
                 {
-                    // CreateSubKey opens the key writable. The earlier OpenSubKey is read-only, so
-                    // writing through an existing key opened that way throws and ends in the error
-                    // dialog.
+                    // Both OpenSubKey above and CreateSubKey open the key writable.
                     navigatePro_UserPrefKey = subkeyRoot.CreateSubKey(m_navigateProUserPrefRegistryPath);
                 }
                 try
