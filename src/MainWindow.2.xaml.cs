@@ -915,15 +915,18 @@ namespace NavigateProInstallerExe
                 exec = 9;
                 f.Close();
                 exec = 10;
-                FileStream file = new FileStream(fileName, FileMode.Append, System.IO.FileAccess.Write);
-                exec = 11;
-                StreamWriter s = new StreamWriter(file);
-                exec = 12;
-                s.Write(str);
-                exec = 13;
-                s.Close();
-                exec = 14;
-                file.Close();
+                // The file is closed by the using block even when a write or close throws.
+                using (FileStream file = new FileStream(fileName, FileMode.Append, System.IO.FileAccess.Write))
+                {
+                    exec = 11;
+                    StreamWriter s = new StreamWriter(file);
+                    exec = 12;
+                    s.Write(str);
+                    exec = 13;
+                    s.Close();
+                    exec = 14;
+                    file.Close();
+                }
                 exec = 15;
             }
             catch (Exception ex)
