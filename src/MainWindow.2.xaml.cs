@@ -845,15 +845,19 @@ namespace NavigateProInstallerExe
                                 // accepted row.
                                 if (fileName.Length > 0)
                                 {
-                                    AppendToFile(path, dir, ref fileName, ref x);
+                                    bool isWritten = AppendToFile(path, dir, ref fileName, ref x);
 
                                     if (isAppDir == true)
                                     {
-                                        AppendToFile(path, directory, ref fileNameAppDir, ref x);
+                                        isWritten = AppendToFile(path, directory, ref fileNameAppDir, ref x) && isWritten;
                                     }
 
-                                    // One accepted row is enough to count the import as valid.
-                                    isUserInfoCsvValid = true;
+                                    // One row written without error is enough to count the import as
+                                    // valid.
+                                    if (isWritten == true)
+                                    {
+                                        isUserInfoCsvValid = true;
+                                    }
                                 }
                             }
                         }
@@ -877,9 +881,9 @@ namespace NavigateProInstallerExe
         /// <summary>
         /// This replaces fileName with exactly str. An existing file is deleted, an empty one is
         /// created, and then str is appended. If the home directory is missing it returns without
-        /// writing.
+        /// writing. It returns false only when an error was shown.
         /// </summary>
-        public void AppendToFile(string windowsUserHomeDirectory, string directory, ref string fileName, ref string str)
+        public bool AppendToFile(string windowsUserHomeDirectory, string directory, ref string fileName, ref string str)
         {
             // exec records the last step reached, so the error message shows where it failed.
             int exec = 0;
@@ -889,7 +893,7 @@ namespace NavigateProInstallerExe
                 if (System.IO.Directory.Exists(windowsUserHomeDirectory) == false)
                 {
                     exec = 1;
-                    return;
+                    return true;
                 }
 
                 exec = 2;
@@ -928,13 +932,13 @@ namespace NavigateProInstallerExe
                     file.Close();
                 }
                 exec = 15;
+                return true;
             }
             catch (Exception ex)
             {
-                // Errors are shown and then swallowed, so the caller still treats the row as
-                // written.
+                // Errors are shown and then reported to the caller, which does not count the row.
                 MessageBox.Show(ex.Message + "\n" + ex.StackTrace + "\n" + windowsUserHomeDirectory + "\n" + directory + "n", "Exception in AppendToFile: " + exec.ToString(), MessageBoxButton.OK, MessageBoxImage.Hand);
-                return;
+                return false;
             }
         }
         /// <summary>
