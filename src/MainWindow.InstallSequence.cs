@@ -13,7 +13,7 @@ using System.Windows.Controls;
 
 namespace NavigateProInstallerExe
 {
-    public partial class MainWindow : Window, INotifyPropertyChanged, System.Windows.Markup.IComponentConnector
+    public partial class MainWindow : Window, INotifyPropertyChanged
     {
         public void InstallOnlyPlantronicsSuport()
         {
