@@ -15,15 +15,15 @@ namespace NavigateProInstallerExe
 {
     public partial class MainWindow : Window, INotifyPropertyChanged
     {
-        public void InstallOnlyPlantronicsSuport()
+        public void RunInstallationSequence()
         {
             string text = "";
-            bool isIterate = false;
+            bool isWaiting = false;
 
-            // Each state either sets isIterate to false, which runs the next state at once in the
+            // Each state either sets isWaiting to false, which runs the next state at once in the
             // same pass, or to true, which leaves the loop and waits for a later call to carry on
             // from the stored m_installationState.
-            while (isIterate == false)
+            while (isWaiting == false)
             {
                 switch (m_installationState)
                 {
@@ -32,7 +32,7 @@ namespace NavigateProInstallerExe
                         // The state moves on before any check, so if the add-support branch below
                         // is not taken, the next call continues with the uninstall phases.
                         this.m_installationState = (this.m_installationState = Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKStartup);
-                        isIterate = false;
+                        isWaiting = false;
                         {
                             if (m_addPlantronicsSupport == true) // do both uninstall and install
                             {
@@ -45,7 +45,7 @@ namespace NavigateProInstallerExe
                                     m_installationState = Enum_InstallationState.START_UNINSTALL_ALL_PLANTRONICS_SUPPORT;
                                     UninstallAllPlantronicsSupport();
                                     m_installingstatus = "Uninstalling Plantronics SDK phase: " + m_installationState.ToString();
-                                    isIterate = true;
+                                    isWaiting = true;
                                 }
                             }
                         }
@@ -54,14 +54,14 @@ namespace NavigateProInstallerExe
                     case Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKRuntime:
                         text = ("Uninstalling Plantronics SDK phase: " + m_installationState.ToString());
                         UninstallAllPlantronicsSupport();
-                        isIterate = true;
+                        isWaiting = true;
                         break;
                     case Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKNativeRuntime:
                         text = ("Uninstalling Plantronics SDK phase: " + m_installationState.ToString());
                         // The last uninstall phase runs nothing itself. It only hands over to
                         // START_INSTALLATION in the same pass.
                         m_installationState = Enum_InstallationState.START_INSTALLATION;
-                        isIterate = false;
+                        isWaiting = false;
                         break;
                     case Enum_InstallationState.START_INSTALLATION:
                         text = "START_INSTALLATION";
@@ -72,7 +72,7 @@ namespace NavigateProInstallerExe
                         SetupReferencesToIntallationDirectory();
                         this.m_installationState = Enum_InstallationState.CHANGE_TO_INSTALLATION_DIRECTORY;
                         ChangeWorkingDirectoryToInstallation();
-                        isIterate = true;
+                        isWaiting = true;
                         break;
                     case Enum_InstallationState.CHANGE_TO_INSTALLATION_DIRECTORY:
                         ProgressString += "CHANGE_TO_INSTALLATION_DIRECTORY - completed\n";
@@ -107,15 +107,15 @@ namespace NavigateProInstallerExe
                             DebugShowWindowsMessagebox("Done SaveUsersProfileInNavigate_1() == true \n");
 
                             // Migration and the save run only when an earlier install finished.
-                            // Otherwise isIterate stays false and the next state follows at once,
+                            // Otherwise isWaiting stays false and the next state follows at once,
                             // with nothing saved.
-                            isIterate = true;
+                            isWaiting = true;
                         }
                         else
                         {
                             m_debugExecSequenceNumber = 24;
                             DebugShowWindowsMessagebox("m_wasPrevInstalledCompleted == false \n");
-                            isIterate = false;
+                            isWaiting = false;
                         }
                         break;
                     case Enum_InstallationState.SAVING_USER_PREFERENCE_NAVIGATE_1:
@@ -132,11 +132,11 @@ namespace NavigateProInstallerExe
                             SavingUserPreferencesTick.Visibility = System.Windows.Visibility.Visible;
                             ProgressStatus.Value = 10;
                             SaveUsersProfileInNavigatePro();
-                            isIterate = true;
+                            isWaiting = true;
                         }
                         else
                         {
-                            isIterate = false;
+                            isWaiting = false;
                         }
                         break;
                     case Enum_InstallationState.SAVING_USER_PREFERENCE_NAVIGATE_PRO:
@@ -150,7 +150,7 @@ namespace NavigateProInstallerExe
                         {
                             m_installationState = Enum_InstallationState.UNINSTALLING_CURRENT_NAVIGATE_PRO;
                             UnInstallCurrentNavigatePro();
-                            isIterate = true;
+                            isWaiting = true;
                             break;
                         }
                         if (m_addPlantronicsSupport == true) // do both uninstall and install
@@ -177,13 +177,13 @@ namespace NavigateProInstallerExe
                                 InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
                                 InstallPlantroniceSupportSpokesSDKStartup();
                                 m_isInstalledPlantronics = true;
-                                isIterate = true;
+                                isWaiting = true;
                             }
                             else
                             {
                                 InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
                                 m_isInstalledPlantronics = false;
-                                isIterate = false;
+                                isWaiting = false;
                             }
                         }
                         else if (m_removePlantronicsSupport == true) // do only uninstall and install
@@ -197,13 +197,13 @@ namespace NavigateProInstallerExe
                                 InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
                                 UnInstallPlantroniceSupportSpokesSDKStartup();
                                 m_isInstalledPlantronics = true;
-                                isIterate = true;
+                                isWaiting = true;
                             }
                             else
                             {
                                 InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
                                 m_isInstalledPlantronics = false;
-                                isIterate = false;
+                                isWaiting = false;
                             }
                         }
                         else    // do neither uninstall and install
@@ -213,7 +213,7 @@ namespace NavigateProInstallerExe
                             ProgressStatus.Value = 40;
                             text = "INSTALLING_PLANTRONICES_SUPPORTS: SpokesRuntime";
                             m_installationState = Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKNativeRuntime;
-                            isIterate = false;
+                            isWaiting = false;
                         }
 
                         break;
@@ -228,7 +228,7 @@ namespace NavigateProInstallerExe
 
                         InstallingPlantronicsSupports.Visibility = System.Windows.Visibility.Visible;
                         // Whichever branch runs, the next state is the Startup step. If no branch
-                        // below sets isIterate, it stays at its previous value.
+                        // below sets isWaiting, it stays at its previous value.
                         m_installationState = Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKStartup;
 
                         if (m_addPlantronicsSupport == true) // do only install
@@ -241,7 +241,7 @@ namespace NavigateProInstallerExe
                                 InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
                                 InstallPlantroniceSupportSpokesSDKStartup();
                                 m_isInstalledPlantronics = true;
-                                isIterate = true;
+                                isWaiting = true;
                             }
                         }
                         else if (m_removePlantronicsSupport == true) // do only uninstall
@@ -254,14 +254,14 @@ namespace NavigateProInstallerExe
                                 InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Visible;
                                 UnInstallPlantroniceSupportSpokesSDKStartup();
                                 m_isInstalledPlantronics = true;
-                                isIterate = true;
+                                isWaiting = true;
                             }
                         }
                         else    // do neither uninstall and install
                         {
                             InstallingPlantronicsSupportsCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
                             m_isInstalledPlantronics = false;
-                            isIterate = false;
+                            isWaiting = false;
                         }
                         break;
 
@@ -280,7 +280,7 @@ namespace NavigateProInstallerExe
                                 m_installingstatus = "Installing HUB_SDK_RUNTIME Plantronics headsets Hub SDK Runtime support ...";
                                 StatusTextBox.Content = m_installingstatus;
                                 InstallPlantroniceSupportSpokesSDKRuntime();
-                                isIterate = true;
+                                isWaiting = true;
                             }
                         }
                         else if (m_removePlantronicsSupport == true)
@@ -291,7 +291,7 @@ namespace NavigateProInstallerExe
                                 m_installingstatus = "Uninstalling HUB_SDK_RUNTIME Plantronics headsets Hub SDK Runtime support ...";
                                 StatusTextBox.Content = m_installingstatus;
                                 UnInstallPlantroniceSupportSpokesSDKRuntime();
-                                isIterate = true;
+                                isWaiting = true;
                             }
                         }
 
@@ -312,7 +312,7 @@ namespace NavigateProInstallerExe
                                 m_installingstatus = "Installing HUB_SDK_NATIVE_RUNTIME Plantronics headsets Spokes SDK Native Runtime support ...";
                                 StatusTextBox.Content = m_installingstatus;
                                 InstallPlantroniceSupportSpokesSDKNativeRuntime();
-                                isIterate = true;
+                                isWaiting = true;
                             }
                         }
                         else if (m_removePlantronicsSupport == true)
@@ -323,7 +323,7 @@ namespace NavigateProInstallerExe
                                 m_installingstatus = "Uninstalling HUB_SDK_NATIVE_RUNTIME Plantronics headsets Spokes SDK Native Runtime support ...";
                                 StatusTextBox.Content = m_installingstatus;
                                 UnInstallPlantroniceSupportSpokesSDKNativeRuntime();
-                                isIterate = true;
+                                isWaiting = true;
                             }
                         }
                         break;
@@ -331,7 +331,7 @@ namespace NavigateProInstallerExe
                     case Enum_InstallationState.INSTALLING_PLANTRONICES_SpokesSDKNativeRuntime:
                         ProgressStatus.Value = 50;
                         // After the SDK work the sequence goes to restoring preferences, and it
-                        // runs straight on because isIterate is false, unless the chosen release is
+                        // runs straight on because isWaiting is false, unless the chosen release is
                         // installed first below.
                         this.m_installationState = Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_1;
 
@@ -356,10 +356,10 @@ namespace NavigateProInstallerExe
                         {
                             this.m_installationState = Enum_InstallationState.INSTALLING_NEW_NAVIGATE_PRO;
                             InstallNewNavigatePro();
-                            isIterate = true;
+                            isWaiting = true;
                             break;
                         }
-                        isIterate = false;
+                        isWaiting = false;
                         break;
                     case Enum_InstallationState.INSTALLING_NEW_NAVIGATE_PRO:
                         ProgressStatus.Value = 70;
@@ -383,7 +383,7 @@ namespace NavigateProInstallerExe
                         // with the second restore.
                         this.m_installationState = Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_1;
                         RestoreUsersProfileNavigate1();
-                        isIterate = true;
+                        isWaiting = true;
                         break;
                     case Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_1:
                         ProgressStatus.Value = 70;
@@ -392,7 +392,7 @@ namespace NavigateProInstallerExe
                         this.m_installationState = Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_PRO;
 
                         RestoreUsersProfileNavigatePro();
-                        isIterate = true;
+                        isWaiting = true;
                         break;
                     case Enum_InstallationState.RESTORING_USER_PREFEFERNCES_NAVIGATE_PRO:
                         ProgressStatus.Value = 90;
@@ -404,7 +404,7 @@ namespace NavigateProInstallerExe
                         m_installingstatus = "Cleaning up ...";
                         StatusTextBox.Content = m_installingstatus;
                         Cleanup();
-                        isIterate = true;
+                        isWaiting = true;
                         break;
                     case Enum_InstallationState.CLEANING_UP:
                         ProgressString += "Setting up MultiInstances in Registry Local Machine \n\n";
@@ -439,12 +439,12 @@ namespace NavigateProInstallerExe
                         if (this.m_isInstallUserInfo == true)
                         {
                             this.m_installationState = Enum_InstallationState.INSTALL_USER_LOGIN_INFORMATION;
-                            isIterate = false;
+                            isWaiting = false;
                         }
                         else
                         {
                             this.m_installationCompletedSignalEvent.Set();
-                            isIterate = true;
+                            isWaiting = true;
                         }
                         break;
 
@@ -466,10 +466,10 @@ namespace NavigateProInstallerExe
                         // This wakes DoWork_WaitForInstallationComplete, so the completion handler
                         // runs whether or not the import succeeded.
                         this.m_installationCompletedSignalEvent.Set();
-                        isIterate = true;
+                        isWaiting = true;
                         break;
                     case Enum_InstallationState.LAUNCH_NAVIGATE_PRO:
-                        isIterate = true;
+                        isWaiting = true;
                         break;
                     case Enum_InstallationState.IDLE:
                     case Enum_InstallationState.DOWNLOADING_INSTALLATION_FILE:
@@ -964,7 +964,7 @@ namespace NavigateProInstallerExe
 
         /// <summary>
         /// Starts the process with no window. For the sequence it returns at once, and the process's
-        /// exit hands exitCodeHandler its exit code and then calls InstallOnlyPlantronicsSuport, both
+        /// exit hands exitCodeHandler its exit code and then calls RunInstallationSequence, both
         /// on the UI thread. isWaitForExit waits for the exit instead, with no such call. Throws when
         /// the process can't start.
         /// </summary>
@@ -991,7 +991,7 @@ namespace NavigateProInstallerExe
                 {
                     exitCodeHandler(process.ExitCode);
                 }
-                InstallOnlyPlantronicsSuport();
+                RunInstallationSequence();
             }));
             process.Start();
         }
@@ -1122,7 +1122,7 @@ namespace NavigateProInstallerExe
         {
             if (productCode.Length == 0)
             {
-                Dispatcher.BeginInvoke(new Action(InstallOnlyPlantronicsSuport));
+                Dispatcher.BeginInvoke(new Action(RunInstallationSequence));
                 return;
             }
             ExecuteMsiexec("/x " + productCode, exitCodeHandler);
@@ -1218,7 +1218,7 @@ namespace NavigateProInstallerExe
             {
                 File.Delete(m_downloadedLocation);
             }
-            Dispatcher.BeginInvoke(new Action(InstallOnlyPlantronicsSuport));
+            Dispatcher.BeginInvoke(new Action(RunInstallationSequence));
         }
 
         public void LaunchNavigatePro()
@@ -1434,7 +1434,7 @@ namespace NavigateProInstallerExe
             {
                 m_installationState = Enum_InstallationState.START_INSTALLATION;
             }
-            InstallOnlyPlantronicsSuport();
+            RunInstallationSequence();
         }
 
         /// <summary>
