@@ -146,7 +146,7 @@ namespace NavigateProInstallerExe
                         // Another version of the client is uninstalled first, and the sequence carries
                         // on in UNINSTALLING_CURRENT_NAVIGATE_PRO.
                         if ((m_navigateProInstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_OLD_VERSION ||
-                            m_navigateProInstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_NEWER_VERSION) && m_isUnstalledNavigatePRo == false)
+                            m_navigateProInstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_NEWER_VERSION) && m_isUninstalledNavigatePro == false)
                         {
                             m_installationState = Enum_InstallationState.UNINSTALLING_CURRENT_NAVIGATE_PRO;
                             UnInstallCurrentNavigatePro();
@@ -156,9 +156,9 @@ namespace NavigateProInstallerExe
                         if (m_addPlantronicsSupport == true) // do both uninstall and install
                         {
                             UninstallCurrentNavigatePro.Visibility = System.Windows.Visibility.Visible;
-                            if (m_isUnstalledNavigatePRo == true)
+                            if (m_isUninstalledNavigatePro == true)
                             {
-                                UninstallCurrentavigateProTick.Visibility = System.Windows.Visibility.Visible;
+                                UninstallCurrentNavigateProTick.Visibility = System.Windows.Visibility.Visible;
                             }
                             UninstallCurrentNavigateProCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
                             // The state is set before the install call, so the sequence resumes at
@@ -220,9 +220,9 @@ namespace NavigateProInstallerExe
                     case Enum_InstallationState.UNINSTALLING_CURRENT_NAVIGATE_PRO:
                         ProgressStatus.Value = 20;
                         text = "UNINSTALLING_CURRENT_NAVIGATE_PRO";
-                        if (m_isUnstalledNavigatePRo == true)
+                        if (m_isUninstalledNavigatePro == true)
                         {
-                            UninstallCurrentavigateProTick.Visibility = System.Windows.Visibility.Visible;
+                            UninstallCurrentNavigateProTick.Visibility = System.Windows.Visibility.Visible;
                         }
                         UninstallCurrentNavigateProCircularProgressBar.Visibility = System.Windows.Visibility.Hidden;
 
@@ -1178,7 +1178,7 @@ namespace NavigateProInstallerExe
                     m_guidSerial = "";
                 }
             }
-            UnInstallProduct(m_navigateProCurrentInstalledProductCode, exitCode => m_isUnstalledNavigatePRo = (exitCode == 0));
+            UnInstallProduct(m_navigateProCurrentInstalledProductCode, exitCode => m_isUninstalledNavigatePro = (exitCode == 0));
         }
 
         /// <summary>
@@ -1314,7 +1314,7 @@ namespace NavigateProInstallerExe
             m_downloadFileName = m_listDownloadFileName[index];
             m_downloadAddress = m_webSiteAddress + m_downloadFileName;
             m_downloadedLocation = m_downloadFolder + m_downloadFileName;
-            m_installationSubDirectory = m_listDowndedInstallationSubDirectory[index];
+            m_installationSubDirectory = m_listDownloadedInstallationSubDirectory[index];
             m_installationFullPathSubDirectory = m_extractWhereTo + m_installationSubDirectory;
             SetupReferencesToIntallationDirectory();
             m_navigateProVersion = m_versionToBeInstalled[index];

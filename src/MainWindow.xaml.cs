@@ -43,7 +43,7 @@ namespace NavigateProInstallerExe
         bool m_isInstallationCompleted = true;
 
         /// <summary>
-        /// This list, m_listDowndedInstallationSubDirectory, m_versionToBeInstalled and
+        /// This list, m_listDownloadedInstallationSubDirectory, m_versionToBeInstalled and
         /// m_versionInternalVersionDetail are parallel: the same index picks the zip, the extracted
         /// folder, the version string and the internal build label of one release. Any entry added,
         /// removed or moved here must be matched at the same position in all four lists, or a
@@ -243,7 +243,7 @@ namespace NavigateProInstallerExe
         /// Each entry is the folder name the zip at the same index in m_listDownloadFileName
         /// extracts to; it is appended to the extraction folder to build the installation path.
         /// </summary>
-        List<string> m_listDowndedInstallationSubDirectory = new List<string> { "Invalid" , 
+        List<string> m_listDownloadedInstallationSubDirectory = new List<string> { "Invalid" , 
             "Navigate Pro v1-1-4-8",
 "Navigate Pro v1-1-4-7",
 "Navigate Pro v1-1-4-6",
@@ -990,7 +990,7 @@ namespace NavigateProInstallerExe
         bool m_addPlantronicsSupport = false;
         bool m_removePlantronicsSupport = false;
         bool m_isInstalledPlantronics = false;
-        bool m_isUnstalledNavigatePRo = false;
+        bool m_isUninstalledNavigatePro = false;
         bool m_isInstalledNavigatePro = false;
         bool m_isInstallationFailed = false;
         bool m_isInstallUserInfo = false;
