@@ -27,26 +27,24 @@ namespace NavigateProInstallerExe
             {
                 switch (m_installationState)
                 {
-                    case (MainWindow.Enum_InstallationState.START_UNINSTALL_ALL_PLANTRONICS_SUPPORT):
+                    case Enum_InstallationState.START_UNINSTALL_ALL_PLANTRONICS_SUPPORT:
                         text = m_installationState.ToString();
                         // The state moves on before any check, so if the add-support branch below
                         // is not taken, the next call continues with the uninstall phases.
-                        this.m_installationState = (this.m_installationState = Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKStartup);
+                        this.m_installationState = Enum_InstallationState.UNINSTALLING_PLANTRONICES_SpokesSDKStartup;
                         isWaiting = false;
+                        if (m_addPlantronicsSupport == true) // do both uninstall and install
                         {
-                            if (m_addPlantronicsSupport == true) // do both uninstall and install
+                            if (m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_OLD_VERSION ||
+                                m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
                             {
-                                if (m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_INSTALLED_IS_OLD_VERSION ||
-                                    m_plantronics_HUB_SDK_Startup_InstallationStatus == InstallationState.APPLICATION_NOT_INSTALLED)
-                                {
-                                    // This puts back the start state that was just moved past, so
-                                    // UninstallAllPlantronicsSupport sees
-                                    // START_UNINSTALL_ALL_PLANTRONICS_SUPPORT while it runs.
-                                    m_installationState = Enum_InstallationState.START_UNINSTALL_ALL_PLANTRONICS_SUPPORT;
-                                    UninstallAllPlantronicsSupport();
-                                    m_installingstatus = "Uninstalling Plantronics SDK phase: " + m_installationState.ToString();
-                                    isWaiting = true;
-                                }
+                                // This puts back the start state that was just moved past, so
+                                // UninstallAllPlantronicsSupport sees
+                                // START_UNINSTALL_ALL_PLANTRONICS_SUPPORT while it runs.
+                                m_installationState = Enum_InstallationState.START_UNINSTALL_ALL_PLANTRONICS_SUPPORT;
+                                UninstallAllPlantronicsSupport();
+                                m_installingstatus = "Uninstalling Plantronics SDK phase: " + m_installationState.ToString();
+                                isWaiting = true;
                             }
                         }
                         break;
@@ -342,11 +340,11 @@ namespace NavigateProInstallerExe
                         if (m_isInstalledPlantronics == true)
                         {
                             InstallingPlantronicsSupportsTick.Visibility = System.Windows.Visibility.Visible;
-                            InstallingPlantronicsSupports.Content = "Plantronics HUB_SDK_NATIVE_RUNTIME Support is installed, version: 3.24.53524.36336";
+                            InstallingPlantronicsSupports.Content = "Plantronics HUB_SDK_NATIVE_RUNTIME Support is installed, version: " + m_plantronicsSupportVersion;
                         }
                         else
                         {
-                            InstallingPlantronicsSupports.Content = "Plantronics HUB_SDK_NATIVE_RUNTIME Support is already upto date version: 3.24.53524.36336";
+                            InstallingPlantronicsSupports.Content = "Plantronics HUB_SDK_NATIVE_RUNTIME Support is already upto date version: " + m_plantronicsSupportVersion;
                         }
 
                         InstallingNavigatePro.Visibility = System.Windows.Visibility.Visible;
@@ -528,7 +526,7 @@ namespace NavigateProInstallerExe
                     // and on success.
                     keybd_event(VK_RETURN, 0, 1, 0);
                 }
-                System.Environment.Exit(5);
+                System.Environment.Exit((int)ErrorCode.FAIL_IN_DOWNLOADING_INSTALLATION_FILE);
 
             }
             // From the command line the process exits after this block: with 0 and "Installation
@@ -571,9 +569,8 @@ namespace NavigateProInstallerExe
                         if (m_restoreNewLine && m_prefIfMacValueHasNewLine)
                         {
                             m_restoreNewLine = false;
-                            string str1 = this.m_registryManager.ReadAndCreateRegistryMemberStrType("UserPrefIfMac", "0");
-                            string str2 = str1 + "\r\n";
-                            this.m_registryManager.WriteRegistry("UserPrefIfMac", str2);
+                            string userPrefIfMac = this.m_registryManager.ReadAndCreateRegistryMemberStrType("UserPrefIfMac", "0");
+                            this.m_registryManager.WriteRegistry("UserPrefIfMac", userPrefIfMac + "\r\n");
                         }
 
                         // The refresh, the prompt and the launch run off the UI thread, and the
@@ -620,17 +617,17 @@ namespace NavigateProInstallerExe
         /// </summary>
         public void InstallWindowErrorReport()
         {
-            bool rc = false;
+            bool hasDumpSetting = false;
             try
             {
                 m_registryManager.ReadRegistrFromWindowErrorReportSetting("DumpCount", false);
-                rc = true;
+                hasDumpSetting = true;
             }
             catch (Exception)
             {
-                rc = false;
+                hasDumpSetting = false;
             }
-            if (rc == false)
+            if (hasDumpSetting == false)
             {
                 // DumpCount 3 keeps up to three dumps, and DumpType 2 asks Windows Error Reporting
                 // for full dumps. The folder keeps %LOCALAPPDATA% unexpanded, to be resolved per
