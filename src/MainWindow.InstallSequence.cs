@@ -654,14 +654,13 @@ namespace NavigateProInstallerExe
                 // The parent of the Roaming folder is the user's AppData, for example
                 // "C:\Users\bob\AppData". LastIndexOf("Users") is 3 there, plus 5 gives 8, so
                 // homeDiretory is "C:\Users".
-                string c = System.IO.Directory.GetParent(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)).FullName;
-                int index = c.LastIndexOf("Users") + 5;
-                string homeDiretory = c.Substring(0, index);
-                string filename = m_userInfoFilename;
-                if (System.IO.File.Exists(filename))
+                string appDataDirectory = System.IO.Directory.GetParent(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)).FullName;
+                int index = appDataDirectory.LastIndexOf("Users") + 5;
+                string homeDiretory = appDataDirectory.Substring(0, index);
+                if (System.IO.File.Exists(m_userInfoFilename))
                 {
                     string dir;
-                    string directory = "";
+                    string directoryAppDir = "";
                     string defHomeDirectory;
                     string fileName;
                     string fileNameAppDir = "";
@@ -673,27 +672,25 @@ namespace NavigateProInstallerExe
                     {
                         // If ReadAllLines fails, for example because the file is held open, it is
                         // read again with FileShare.ReadWrite into the array, which grows as needed.
-                        lines = System.IO.File.ReadAllLines(filename);
+                        lines = System.IO.File.ReadAllLines(m_userInfoFilename);
                     }
                     catch (Exception)
                     {
                         try
                         {
-                            FileStream s = new FileStream(filename, FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+                            FileStream s = new FileStream(m_userInfoFilename, FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
                             using (System.IO.StreamReader file = new System.IO.StreamReader(s))
                             {
+                                string line;
+                                int k = 0;
+                                while ((line = file.ReadLine()) != null)
                                 {
-                                    string line;
-                                    int k = 0;
-                                    while ((line = file.ReadLine()) != null)
+                                    if (k == lines.Length)
                                     {
-                                        if (k == lines.Length)
-                                        {
-                                            Array.Resize(ref lines, lines.Length * 2);
-                                        }
-                                        lines[k] = line;
-                                        k++;
+                                        Array.Resize(ref lines, lines.Length * 2);
                                     }
+                                    lines[k] = line;
+                                    k++;
                                 }
                                 file.Close();
                             }
@@ -703,7 +700,7 @@ namespace NavigateProInstallerExe
                         {
                             // A failed second read only shows a message. Parsing then continues
                             // with whatever the array holds.
-                            MessageBox.Show(ex.Message + "\n" + ex.StackTrace + "\n" + windowsUserDirectory + "\n" + path + "n", "Fails to open file: " + filename, MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(ex.Message + "\n" + ex.StackTrace + "\n" + windowsUserDirectory + "\n" + path + "n", "Fails to open file: " + m_userInfoFilename, MessageBoxButton.OK, MessageBoxImage.Hand);
 
                         }
                     }
@@ -749,7 +746,7 @@ namespace NavigateProInstallerExe
                         i++;
                     }
 
-                    string line2 = "";
+                    string row = "";
                     int j = 0;
                     // Row 0 is the header. A null entry marks the end of the rows filled by the
                     // fallback reader.
@@ -759,15 +756,15 @@ namespace NavigateProInstallerExe
                         {
                             break;
                         }
-                        line2 = lines[j];
+                        row = lines[j];
                         // Empty lines are skipped.
-                        if (line2.Length > 0)
+                        if (row.Length > 0)
                         {
                             fileName = "";
                             fileNameAppDir = "";
                             dir = "";
                             isAppDir = false;
-                            string[] colValues = line2.Split(',');
+                            string[] colValues = row.Split(',');
 
                             windowsUserDirectory = colValues[windowsUserIndexCol];
                             path = homeDiretory + "\\" + windowsUserDirectory;
@@ -785,8 +782,8 @@ namespace NavigateProInstallerExe
                                         // copy is written there as well as the one under Local.
                                         System.IO.Directory.GetAccessControl(defHomeDirectory);
                                         isAppDir = true;
-                                        directory = defHomeDirectory + "\\NavigateSfb\\UserInfo\\";
-                                        fileNameAppDir = directory + "UserInfo.txt";
+                                        directoryAppDir = defHomeDirectory + "\\NavigateSfb\\UserInfo\\";
+                                        fileNameAppDir = directoryAppDir + "UserInfo.txt";
                                     }
                                     catch (System.UnauthorizedAccessException)
                                     {
@@ -805,14 +802,13 @@ namespace NavigateProInstallerExe
                                 }
 
                                 dir = path + "\\AppData\\Local\\NavigateSfb\\UserInfo\\";
-                                var file = dir + "UserInfo.txt";
-                                fileName = file + "";
+                                fileName = dir + "UserInfo.txt";
                                 // Each file starts with NewUpdate,1 and then holds one "Key,value"
                                 // pair per line, each ending in CRLF.
-                                var x = "NewUpdate,1\r\n";
+                                var userInfo = "NewUpdate,1\r\n";
 
                                 importFile = colValues[importFileforUserLoginInfoIndexCol];
-                                x += "Importfile," + importFile + "\r\n";
+                                userInfo += "Importfile," + importFile + "\r\n";
                                 // A missing import file skips the row before anything is written
                                 // for that user.
                                 if (System.IO.File.Exists(importFile) == false)
@@ -827,26 +823,26 @@ namespace NavigateProInstallerExe
                                     }
                                 }
                                 string val = colValues[hotDeskNumberIndexCol];
-                                x += "PartnerPhoneHotDeskNumber," + val + "\r\n";
+                                userInfo += "PartnerPhoneHotDeskNumber," + val + "\r\n";
 
                                 val = colValues[hotDeskPinIndexCol];
-                                x += "PartnerPhoneHotDeskCode," + val + "\r\n";
+                                userInfo += "PartnerPhoneHotDeskCode," + val + "\r\n";
 
                                 val = colValues[softPhoneNumberIndexCol];
-                                x += "SoftPhoneHotDeskNumber," + val + "\r\n";
+                                userInfo += "SoftPhoneHotDeskNumber," + val + "\r\n";
 
                                 val = colValues[softPhoneHotDeskPinIndexCol];
-                                x += "SoftPhoneHotDeskCode," + val + "\r\n";
+                                userInfo += "SoftPhoneHotDeskCode," + val + "\r\n";
 
                                 // fileName is always set just above, so both writes run for every
                                 // accepted row.
                                 if (fileName.Length > 0)
                                 {
-                                    bool isWritten = AppendToFile(path, dir, ref fileName, ref x);
+                                    bool isWritten = AppendToFile(path, dir, ref fileName, ref userInfo);
 
                                     if (isAppDir == true)
                                     {
-                                        isWritten = AppendToFile(path, directory, ref fileNameAppDir, ref x) && isWritten;
+                                        isWritten = AppendToFile(path, directoryAppDir, ref fileNameAppDir, ref userInfo) && isWritten;
                                     }
 
                                     // One row written without error is enough to count the import as
@@ -863,9 +859,9 @@ namespace NavigateProInstallerExe
                     if (isUserInfoCsvValid == true)
                     {
                         // increment the count if it number is valid
-                        int cpy = int.Parse(m_registryManager.ReadAndCreateRegistryLocalMachineMemberIntType("CountToUseDefaultPreference", 0, false));
-                        cpy = cpy + 1;
-                        m_registryManager.WriteRegistryToLocalMachineSetting("CountToUseDefaultPreference", cpy, false);
+                        int countToUseDefaultPreference = int.Parse(m_registryManager.ReadAndCreateRegistryLocalMachineMemberIntType("CountToUseDefaultPreference", 0, false));
+                        countToUseDefaultPreference = countToUseDefaultPreference + 1;
+                        m_registryManager.WriteRegistryToLocalMachineSetting("CountToUseDefaultPreference", countToUseDefaultPreference, false);
                     }
                 }
             }
