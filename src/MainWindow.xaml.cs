@@ -1081,7 +1081,6 @@ namespace NavigateProInstallerExe
             // 1. inform user Navigate Pro is running - killed ? or not
             HandleNavigateProRunning();
 
-            var commandLineArgs = Environment.GetCommandLineArgs();
             // Must run before any of the option lookups below, since they all read
             // m_dictionaryCommandLineArgument.
             bool isCommandLineEntered = GetCommandLineArguments(ref m_dictionaryCommandLineArgument);
@@ -1236,7 +1235,7 @@ namespace NavigateProInstallerExe
                             + " - Not allowed to make changes");
 
                         // Exit code 4 tells a calling script that elevation was refused or failed.
-                        Environment.Exit(4);
+                        Environment.Exit((int)ErrorCode.NO_ADMIN_PRIVILEGE_TO_MAKE_CHANGE);
                     }
                     else
                     {
@@ -1262,14 +1261,14 @@ namespace NavigateProInstallerExe
             {
                 if (!hasMultipleInstance)
                 {                                                           
-                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", (int)(1), false);
+                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", 1, false);
                 }
             }
             else
             {
                 if (hasMultipleInstance)
                 {
-                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", (int)(0), false);
+                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", 0, false);
                 }
             }
 
