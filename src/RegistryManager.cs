@@ -44,9 +44,8 @@ namespace NavigateProInstallerExe
                 else
                     Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE\\ValvaRen\\NavigatePro\\");
             }
-            catch (Exception err)
+            catch (Exception)
             {
-                string strErr = err.Message;
                 isDeleteSuccessful = false;
             }
 
@@ -88,7 +87,7 @@ namespace NavigateProInstallerExe
             }
             else
             {
-                subkeyRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).OpenSubKey(uninstallRegistryPath); ;
+                subkeyRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).OpenSubKey(uninstallRegistryPath);
             } 
 
             // Each subkey is reopened by its full path, with the same choice of root as the
@@ -103,11 +102,10 @@ namespace NavigateProInstallerExe
                 }
                 else
                 {
-                    subkey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).OpenSubKey(uninstallRegistryPath + "\\" + name); ;
+                    subkey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).OpenSubKey(uninstallRegistryPath + "\\" + name);
                 } 
 
                 String displayName = subkey.GetValue("DisplayName") as string;
-                String displayVersion = subkey.GetValue("DisplayVersion") as string;
 
                 // The comparison is ordinal and case-sensitive. A null DisplayName never equals a
                 // non-null search string.
@@ -154,7 +152,7 @@ namespace NavigateProInstallerExe
             }
             else
             {
-                subkeyRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).OpenSubKey(uninstallRegistryPath); ;
+                subkeyRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).OpenSubKey(uninstallRegistryPath);
             }
 
             foreach (string name in subkeyRoot.GetSubKeyNames())
@@ -167,11 +165,10 @@ namespace NavigateProInstallerExe
                 }
                 else
                 {
-                    subkey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).OpenSubKey(uninstallRegistryPath + "\\" + name); ;
+                    subkey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).OpenSubKey(uninstallRegistryPath + "\\" + name);
                 }
 
                 String displayName = subkey.GetValue("DisplayName") as string;
-                String displayVersion = subkey.GetValue("DisplayVersion") as string;
                 bool found = false;
                 // Entries with no DisplayName, or an empty one, are skipped.
                 if (displayName != null && displayName.Length > 0)
@@ -192,26 +189,24 @@ namespace NavigateProInstallerExe
                     strVersionResult = (string)subkey.GetValue("DisplayVersion");
 
                     //get product code
-                    int variable = 1;
-                    bool res;
+                    bool hasProductCodeSearchStr;
                     string UninstallString = (string)subkey.GetValue("UninstallString");
-                    string res2 = productCodeSearchStr;
-                    if (UninstallString != null && UninstallString.Contains(res2))
+                    if (UninstallString != null && UninstallString.Contains(productCodeSearchStr))
                     {
-                        res = true;
+                        hasProductCodeSearchStr = true;
                     }
                     else
                     {
-                        res = false;
+                        hasProductCodeSearchStr = false;
                     }
-                    if (res == true)
+                    if (hasProductCodeSearchStr == true)
                     {
                         // The code runs from just after the last occurrence of the search string
                         // up to and including the first "}". For "MsiExec.exe /X{AB}" with search
                         // "/X": pFrom = 12 + 2 = 14, "}" is at 17, and pTo = 17 - 14 + 1 = 4,
                         // which gives "{AB}".
-                        int pFrom = UninstallString.LastIndexOf(res2) + res2.Length;
-                        int pTo = UninstallString.IndexOf("}") - pFrom + variable;
+                        int pFrom = UninstallString.LastIndexOf(productCodeSearchStr) + productCodeSearchStr.Length;
+                        int pTo = UninstallString.IndexOf("}") - pFrom + 1;
                         // Substring throws when the first "}" comes before pFrom, or when there is
                         // no "}" (pTo becomes negative).
                         productCode = UninstallString.Substring(pFrom, pTo);
@@ -233,14 +228,13 @@ namespace NavigateProInstallerExe
         /// The first argument plays the installed version. A larger first version yields
         /// INSTALLED_IS_NEWER and a smaller one yields INSTALLED_IS_OLD.
         /// </summary>
-        public MainWindow.InstallationState CompareVersion(string version1Str, string verion2Str)
+        public MainWindow.InstallationState CompareVersion(string version1Str, string version2Str)
         {
-            MainWindow.InstallationState compareResult = new MainWindow.InstallationState();
-            compareResult = MainWindow.InstallationState.APPLICATION_UNKNOWN_STATE;
+            MainWindow.InstallationState compareResult = MainWindow.InstallationState.APPLICATION_UNKNOWN_STATE;
             // The Version constructor throws on null, empty or malformed text, such as fewer than
             // two parts. The exception propagates to the caller.
             Version firstVersion = new Version(version1Str);
-            Version secondVersion = new Version( verion2Str);
+            Version secondVersion = new Version(version2Str);
 
             // Missing components count as lower than present ones, so "1.0" compares as older than
             // "1.0.0".
@@ -318,7 +312,7 @@ namespace NavigateProInstallerExe
             Microsoft.Win32.RegistryKey navigate1_UserPrefKey = subkeyRoot.OpenSubKey(m_navigate_1_UserPrefRegistryPath);
             if (navigate1_UserPrefKey != null)
             {
-                Microsoft.Win32.RegistryKey navigatePro_UserPrefKey = subkeyRoot.OpenSubKey(m_navigateProUserPrefRegistryPath, true); ;
+                Microsoft.Win32.RegistryKey navigatePro_UserPrefKey = subkeyRoot.OpenSubKey(m_navigateProUserPrefRegistryPath, true);
 
                 if (navigatePro_UserPrefKey == null)
                 {
@@ -337,8 +331,7 @@ namespace NavigateProInstallerExe
                 catch (Exception err)
                 {
                     bRes = false;
-                    string strErr = err.Message;
-                    MessageBox.Show("Failed to copy User Pref from Navigate 1 to Navigate Pro, details: \n\n" + strErr, "Error: fail in Copying registry user preferences", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show("Failed to copy User Pref from Navigate 1 to Navigate Pro, details: \n\n" + err.Message, "Error: fail in Copying registry user preferences", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             else
@@ -417,17 +410,15 @@ namespace NavigateProInstallerExe
             string strRegValue = "";
            
             Microsoft.Win32.RegistryKey subkeyRoot = Microsoft.Win32.Registry.CurrentUser;
-            string strNavigateProPath = m_navigateProUserPrefRegistryPath;
-            Microsoft.Win32.RegistryKey subkeyUserPref = subkeyRoot.OpenSubKey(strNavigateProPath);
+            Microsoft.Win32.RegistryKey subkeyUserPref = subkeyRoot.OpenSubKey(m_navigateProUserPrefRegistryPath);
             if (subkeyUserPref != null)
             {
-                object objValue = subkeyUserPref.GetValue(key);
                 strRegValue = subkeyUserPref.GetValue(key).ToString();
             }
             else
             {
                 
-                string progressMissingKey = "Error In Reading Registry Key: " + key + " in folder: " + strNavigateProPath;
+                string progressMissingKey = "Error In Reading Registry Key: " + key + " in folder: " + m_navigateProUserPrefRegistryPath;
                 m_mainWindow.ProgressString += progressMissingKey + "\n\n";
                 throw new Exception("Registry is missing ValvaRen\\NavigatePro\\UserPref");
             }
@@ -459,15 +450,13 @@ namespace NavigateProInstallerExe
                     subkeyRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
                 }
             }
-            string strNavigateProPath = m_navigateProUserPrefRegistryPath;
-            Microsoft.Win32.RegistryKey subkeyUserPref = subkeyRoot.OpenSubKey(strNavigateProPath);
+            Microsoft.Win32.RegistryKey subkeyUserPref = subkeyRoot.OpenSubKey(m_navigateProUserPrefRegistryPath);
             if (subkeyUserPref != null)
             {
-                object notUsed = subkeyUserPref.GetValue(key);
                 object objValue = subkeyUserPref.GetValue(key);
                 if (objValue != null)
                 {
-                    strRegValue = subkeyUserPref.GetValue(key).ToString();
+                    strRegValue = objValue.ToString();
                 }
                 else
                 {
@@ -491,9 +480,8 @@ namespace NavigateProInstallerExe
         public void WriteRegistry(string key, object value)
         {
             Microsoft.Win32.RegistryKey subkeyRoot = Microsoft.Win32.Registry.CurrentUser;
-            string strNavigateProPath = m_navigateProUserPrefRegistryPath;
 
-            Microsoft.Win32.RegistryKey subkeyUserpref = subkeyRoot.CreateSubKey(strNavigateProPath);
+            Microsoft.Win32.RegistryKey subkeyUserpref = subkeyRoot.CreateSubKey(m_navigateProUserPrefRegistryPath);
 
             // Without a kind argument, SetValue infers it: int becomes DWORD and string becomes
             // REG_SZ.
@@ -514,9 +502,8 @@ namespace NavigateProInstallerExe
                     subkeyRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
                 }
             }
-            string strNavigateProPath = m_navigateProUserPrefRegistryPath;
 
-            Microsoft.Win32.RegistryKey subkeyUserpref = subkeyRoot.CreateSubKey(strNavigateProPath);
+            Microsoft.Win32.RegistryKey subkeyUserpref = subkeyRoot.CreateSubKey(m_navigateProUserPrefRegistryPath);
 
             subkeyUserpref.SetValue(key, value);
         }
@@ -593,7 +580,6 @@ namespace NavigateProInstallerExe
             {
                 try
                 {
-                    object notUsed = subkeyUserPref.GetValue(key);
                     // A missing value makes ToString throw. That turns into a generic Exception,
                     // which the ReadAndCreate callers catch.
                     strRegValue = subkeyUserPref.GetValue(key).ToString();
@@ -718,7 +704,6 @@ namespace NavigateProInstallerExe
             {
                 try
                 {
-                    object notUsed = subkeyUserPref.GetValue(key);
                     strRegValue = subkeyUserPref.GetValue(key).ToString();
                 }
                 catch (Exception err)
@@ -833,27 +818,25 @@ namespace NavigateProInstallerExe
                 subkeyRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
             }
 
-            string folderNavigatePro = m_navigateProUserPrefRegistryPath;
             Microsoft.Win32.RegistryKey subkeyUserPref = null;
             try
             {
                 // An exception here is logged but not rethrown. The null key then goes through the
                 // else branch, which logs again and throws.
-                subkeyUserPref = subkeyRoot.OpenSubKey(folderNavigatePro);
+                subkeyUserPref = subkeyRoot.OpenSubKey(m_navigateProUserPrefRegistryPath);
             }
             catch (Exception err)
             {
-                string progressMissingKey = "Error In Reading Registry Key: " + key + " in missing folder: " + folderNavigatePro;
+                string progressMissingKey = "Error In Reading Registry Key: " + key + " in missing folder: " + m_navigateProUserPrefRegistryPath;
                 m_mainWindow.ProgressString += progressMissingKey + "\n\n";
                 if (isReportErorEnable == true)
                 {
                     string errStr = "Error In Reading Registry Key: " + key;
-                    MessageBox.Show(err.Message + "\n\nRegistry is missing folder: " + folderNavigatePro + "\n\n Installer will quit", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(err.Message + "\n\nRegistry is missing folder: " + m_navigateProUserPrefRegistryPath + "\n\n Installer will quit", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             if (subkeyUserPref != null)
             {
-                object notUsed = subkeyUserPref.GetValue(key);
                 // A missing value makes ToString throw NullReferenceException rather than the
                 // Exception thrown for a missing folder.
                 strRegValue = subkeyUserPref.GetValue(key).ToString();
@@ -861,12 +844,12 @@ namespace NavigateProInstallerExe
             else
             {
                 
-                string progressMissingKey = "Error In Reading Registry Key: " + key + " in missing folder: " + folderNavigatePro;
+                string progressMissingKey = "Error In Reading Registry Key: " + key + " in missing folder: " + m_navigateProUserPrefRegistryPath;
                 m_mainWindow.ProgressString += progressMissingKey + "\n\n";
                 if (isReportErorEnable == true)
                 {
                     string errStr = "ERROR In Reading Registry Key" + key;
-                    MessageBox.Show("Registry is missing folder: " + folderNavigatePro + ".\n\n Installer will quit", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show("Registry is missing folder: " + m_navigateProUserPrefRegistryPath + ".\n\n Installer will quit", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 throw new Exception("Missing Registry: HKEY_LOCAL_MACHINE\\SOFTWARE\\ValvaRen\\NavigatePro\\UserPref");
 
@@ -886,9 +869,8 @@ namespace NavigateProInstallerExe
             {
                 subkeyRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
             }
-            string folderNavigatePro = m_navigateProUserPrefRegistryPath;
 
-            Microsoft.Win32.RegistryKey subkeyUserpref = subkeyRoot.CreateSubKey(folderNavigatePro);
+            Microsoft.Win32.RegistryKey subkeyUserpref = subkeyRoot.CreateSubKey(m_navigateProUserPrefRegistryPath);
 
 
             if (subkeyUserpref != null)
@@ -901,7 +883,7 @@ namespace NavigateProInstallerExe
                 }
                 catch (Exception)
                 {
-                    string progressMissingKey = "Error In Writing Registry Key: " + key + "into folder: " + folderNavigatePro;
+                    string progressMissingKey = "Error In Writing Registry Key: " + key + "into folder: " + m_navigateProUserPrefRegistryPath;
                     m_mainWindow.ProgressString += progressMissingKey + "\n\n";
                     string errStr = "Error In Writing Registry Key" + key;
                     MessageBox.Show("Registry is missing " + key + " in SOFTWARE\\ValvaRen\\NavigatePro\\UserPref.", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
@@ -910,12 +892,12 @@ namespace NavigateProInstallerExe
             }
             else
             {
-                string progressMissingKey = "Error In Wrinting Registry Key: " + key + "in missing folder: " + folderNavigatePro;
+                string progressMissingKey = "Error In Wrinting Registry Key: " + key + "in missing folder: " + m_navigateProUserPrefRegistryPath;
                 m_mainWindow.ProgressString += progressMissingKey + "\n\n";
                 if (isReportErorEnable == true)
                 {
-                    string errStr = "Error In Writing Registry Key" + folderNavigatePro;
-                    MessageBox.Show("Registry is missing folder: " + folderNavigatePro + ". \n\n Installer will quit", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
+                    string errStr = "Error In Writing Registry Key" + m_navigateProUserPrefRegistryPath;
+                    MessageBox.Show("Registry is missing folder: " + m_navigateProUserPrefRegistryPath + ". \n\n Installer will quit", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 throw new Exception("Missing Registry: HKEY_LOCAL_MACHINE\\SOFTWARE\\ValvaRen\\NavigatePro\\UserPref");
 
@@ -930,9 +912,7 @@ namespace NavigateProInstallerExe
         {
             bool bSuccess = false;
             value = "";
-            // This initial root is always replaced by the HKEY_LOCAL_MACHINE view below.
-            Microsoft.Win32.RegistryKey subkeyRoot = Microsoft.Win32.Registry.CurrentUser;
-            
+            Microsoft.Win32.RegistryKey subkeyRoot;
             if (Environment.Is64BitOperatingSystem)
             {
                 subkeyRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
@@ -948,7 +928,6 @@ namespace NavigateProInstallerExe
             
             if (subkeyUserPref != null)
             {
-                object notUsed = subkeyUserPref.GetValue(key);
                 object objValue=subkeyUserPref.GetValue(key);
                 if (objValue != null)
                 {
@@ -1005,7 +984,6 @@ namespace NavigateProInstallerExe
                 // find all Attribute elements in our xmldoc
                 foreach (XmlNode childNode in xmlFile.GetElementsByTagName("Attribute"))
                 {
-                    string psource = childNode.Name;
                     // An Attribute element without a Name attribute makes this throw
                     // NullReferenceException.
                     if (childNode.Attributes["Name"].Value == attrStr)
@@ -1052,17 +1030,16 @@ namespace NavigateProInstallerExe
 
             attributeElement.AppendChild(valueElement);
 
-            Microsoft.Win32.RegistryValueKind t = Microsoft.Win32.RegistryValueKind.String;
+            Microsoft.Win32.RegistryValueKind valueKind = Microsoft.Win32.RegistryValueKind.String;
 
 
             XmlElement typeElement = xmlFile.CreateElement("Type");
             // The type is stored both by enum name, as text, and by its integer value, as an
             // attribute.
-            typeElement.InnerText = t.ToString();
+            typeElement.InnerText = valueKind.ToString();
             attributeElement.AppendChild(typeElement);
-            int tt = (int)t;
             XmlAttribute typeValueAttributeElement = xmlFile.CreateAttribute("Value");
-            typeValueAttributeElement.Value = tt.ToString();
+            typeValueAttributeElement.Value = ((int)valueKind).ToString();
             typeElement.Attributes.Append(typeValueAttributeElement);
 
             userPrefElement.AppendChild(attributeElement);
