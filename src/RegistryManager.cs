@@ -562,12 +562,12 @@ namespace NavigateProInstallerExe
             }
 
             string folderUxSetting = "SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings";
-            Microsoft.Win32.RegistryKey subkeyUserPref = null;
+            Microsoft.Win32.RegistryKey subkeyUxSetting = null;
             try
             {
-                // An exception here is reported but not rethrown. subkeyUserPref stays null, so
+                // An exception here is reported but not rethrown. subkeyUxSetting stays null, so
                 // the else branch then shows a second dialog and throws.
-                subkeyUserPref = subkeyRoot.OpenSubKey(folderUxSetting);
+                subkeyUxSetting = subkeyRoot.OpenSubKey(folderUxSetting);
             }
             catch (Exception err)
             {
@@ -576,13 +576,13 @@ namespace NavigateProInstallerExe
                 string errStr = "Error In Reading Registry Key: " + folderUxSetting;
                 MessageBox.Show(err.Message + "\n\nRegistry is missing Window WindowsUpdate UX Settings folder (WindowsUpdate). " + @"\UX\Settings" + "\n\n Installer will quit", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
             }
-            if (subkeyUserPref != null)
+            if (subkeyUxSetting != null)
             {
                 try
                 {
                     // A missing value makes ToString throw. That turns into a generic Exception,
                     // which the ReadAndCreate callers catch.
-                    strRegValue = subkeyUserPref.GetValue(key).ToString();
+                    strRegValue = subkeyUxSetting.GetValue(key).ToString();
                 }
                 catch (Exception err)
                 {
@@ -629,13 +629,13 @@ namespace NavigateProInstallerExe
             }
             string folderUxSetting = "SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings";
 
-            Microsoft.Win32.RegistryKey subkeyUserpref = subkeyRoot.CreateSubKey(folderUxSetting);
+            Microsoft.Win32.RegistryKey subkeyUxSetting = subkeyRoot.CreateSubKey(folderUxSetting);
 
-            if (subkeyUserpref != null)
+            if (subkeyUxSetting != null)
             {
                 try
                 {
-                    subkeyUserpref.SetValue(key, value);
+                    subkeyUxSetting.SetValue(key, value);
                 }
                 catch (Exception)
                 {
@@ -683,32 +683,32 @@ namespace NavigateProInstallerExe
 
             // The key is named after the executable, so the settings apply only to dumps of that
             // process.
-            string folderUxSetting = "SOFTWARE\\Microsoft\\Windows\\Windows Error Reporting\\LocalDumps\\NavigateSFB_GUI.exe";
-            Microsoft.Win32.RegistryKey subkeyUserPref = null;
+            string folderLocalDumps = "SOFTWARE\\Microsoft\\Windows\\Windows Error Reporting\\LocalDumps\\NavigateSFB_GUI.exe";
+            Microsoft.Win32.RegistryKey subkeyLocalDumps = null;
             try
             {
-                subkeyUserPref = subkeyRoot.OpenSubKey(folderUxSetting);
+                subkeyLocalDumps = subkeyRoot.OpenSubKey(folderLocalDumps);
             }
             catch (Exception err)
             {
                 if (isReportErorEnable == true)
                 {
-                    string progressMissingKey = "Error In Reading Registry Key: " + key + " in missing folder: " + folderUxSetting;
+                    string progressMissingKey = "Error In Reading Registry Key: " + key + " in missing folder: " + folderLocalDumps;
                     m_mainWindow.ProgressString += progressMissingKey + "\n\n";
-                    string errStr = "Error In Reading Registry Key: " + folderUxSetting;
+                    string errStr = "Error In Reading Registry Key: " + folderLocalDumps;
                     MessageBox.Show(err.Message + "\n\nRegistry is missing Windows Error Reporting folder (Windows Error Reporting" + @"\LocalDumps" + ")\n\n", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 throw new Exception("Error In Reading Registry Key: " + key + " in Computer\\HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows\\Windows Error Reporting\\LocalDumps");
             }
-            if (subkeyUserPref != null)
+            if (subkeyLocalDumps != null)
             {
                 try
                 {
-                    strRegValue = subkeyUserPref.GetValue(key).ToString();
+                    strRegValue = subkeyLocalDumps.GetValue(key).ToString();
                 }
                 catch (Exception err)
                 {
-                    string progressMissingKey = "Error In Reading Registry Key: " + key + " in folder: " + folderUxSetting;
+                    string progressMissingKey = "Error In Reading Registry Key: " + key + " in folder: " + folderLocalDumps;
                     m_mainWindow.ProgressString += progressMissingKey + "\n\n";
                     if (isReportErorEnable == true)
                     {
@@ -722,7 +722,7 @@ namespace NavigateProInstallerExe
             {
                 if (isReportErorEnable == true)
                 {
-                    string progressMissingKey = "Error In Reading Registry Key: " + key + " in missing folder: " + folderUxSetting;
+                    string progressMissingKey = "Error In Reading Registry Key: " + key + " in missing folder: " + folderLocalDumps;
                     m_mainWindow.ProgressString += progressMissingKey + "\n\n";
                     string errStr = "Error In Reading Registry Key" + key;
                     MessageBox.Show("Registry is missing Windows Error Reporting" + @"\LocalDumps" + ", not found the folder: Windows Error Reporting" + @"\LocalDumps" + "\n\n", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
@@ -749,21 +749,21 @@ namespace NavigateProInstallerExe
             {
                 subkeyRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
             }
-            string folderUxSetting = "SOFTWARE\\Microsoft\\Windows\\Windows Error Reporting\\LocalDumps\\NavigateSFB_GUI.exe";
+            string folderLocalDumps = "SOFTWARE\\Microsoft\\Windows\\Windows Error Reporting\\LocalDumps\\NavigateSFB_GUI.exe";
 
-            Microsoft.Win32.RegistryKey subkeyUserpref = subkeyRoot.CreateSubKey(folderUxSetting);
+            Microsoft.Win32.RegistryKey subkeyLocalDumps = subkeyRoot.CreateSubKey(folderLocalDumps);
 
-            if (subkeyUserpref != null)
+            if (subkeyLocalDumps != null)
             {
                 try
                 {
-                    subkeyUserpref.SetValue(key, value);
+                    subkeyLocalDumps.SetValue(key, value);
                 }
                 catch (Exception)
                 {
                     if (isReportErorEnable == true)
                     {
-                        string progressMissingKey = "Error In Writing Registry Key: " + key + "in folder: " + folderUxSetting;
+                        string progressMissingKey = "Error In Writing Registry Key: " + key + "in folder: " + folderLocalDumps;
                         m_mainWindow.ProgressString += progressMissingKey + "\n\n";
                         string errStr = "Error In Writing Registry Key" + key;
                         m_mainWindow.ProgressString += errStr + "\n\n";
@@ -776,7 +776,7 @@ namespace NavigateProInstallerExe
             {
                 if (isReportErorEnable == true)
                 {
-                    string progressMissingKey = "Error In Writing Registry Key: " + key + "in missing folder: " + folderUxSetting;
+                    string progressMissingKey = "Error In Writing Registry Key: " + key + "in missing folder: " + folderLocalDumps;
                     m_mainWindow.ProgressString += progressMissingKey + "\n\n";
                     string errStr = "Error In Writing Registry Key" + key;
                     MessageBox.Show("Registry is missing Windows Error Reporting" + @"\LocalDumps" + " folder.", errStr, MessageBoxButton.OK, MessageBoxImage.Error);
@@ -924,11 +924,11 @@ namespace NavigateProInstallerExe
             // An empty securityId makes this the ProfileList key itself, so the value is looked up
             // there.
             string folderProfileList = "SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList\\" + securityId;
-            Microsoft.Win32.RegistryKey subkeyUserPref = subkeyRoot.OpenSubKey(folderProfileList);
+            Microsoft.Win32.RegistryKey subkeyProfileList = subkeyRoot.OpenSubKey(folderProfileList);
             
-            if (subkeyUserPref != null)
+            if (subkeyProfileList != null)
             {
-                object objValue=subkeyUserPref.GetValue(key);
+                object objValue=subkeyProfileList.GetValue(key);
                 if (objValue != null)
                 {
                     value = objValue.ToString();
