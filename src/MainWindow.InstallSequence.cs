@@ -406,25 +406,7 @@ namespace NavigateProInstallerExe
                         break;
                     case Enum_InstallationState.CLEANING_UP:
                         ProgressString += "Setting up MultiInstances in Registry Local Machine \n\n";
-                        // The stored value is read as text, and any value other than "0" counts as
-                        // enabled. If the value is missing it is created with 0.
-                        bool multipleInstance = (m_registryManager.ReadAndCreateRegistryLocalMachineMemberIntType("MultipleInstances", 0, false) == "0") ? false : true;
-                        // Server platforms must allow multiple instances and desktops must not.
-                        // The registry is written only when the stored value differs.
-                        if (m_isServerPlatform == true)
-                        {
-                            if (multipleInstance == false)
-                            {
-                                m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", 1, false);
-                            }
-                        }
-                        else
-                        {
-                            if (multipleInstance == true)
-                            {
-                                m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", 0, false);
-                            }
-                        }
+                        SetupMultipleInstances();
                         // Crash-dump settings are written only if they are not already present.
                         InstallWindowErrorReport();
 
@@ -608,6 +590,31 @@ namespace NavigateProInstallerExe
                 }
             }
 
+        }
+
+        /// <summary>
+        /// Server platforms must allow multiple instances and desktops must not. The registry is
+        /// written only when the stored value differs.
+        /// </summary>
+        void SetupMultipleInstances()
+        {
+            // The stored value is read as text, and any value other than "0" counts as
+            // enabled. If the value is missing it is created with 0.
+            bool multipleInstance = (m_registryManager.ReadAndCreateRegistryLocalMachineMemberIntType("MultipleInstances", 0, false) == "0") ? false : true;
+            if (m_isServerPlatform == true)
+            {
+                if (multipleInstance == false)
+                {
+                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", 1, false);
+                }
+            }
+            else
+            {
+                if (multipleInstance == true)
+                {
+                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", 0, false);
+                }
+            }
         }
 
         /// <summary>

@@ -1252,25 +1252,8 @@ namespace NavigateProInstallerExe
             // then the installer has administration right
 
             // Set here, not in the unelevated first instance, which can't write the local machine's
-            // registry. Any stored value other than "0" counts as multiple instances allowed; the
-            // value is created as 0 when it is missing.
-            bool hasMultipleInstance = (m_registryManager.ReadAndCreateRegistryLocalMachineMemberIntType("MultipleInstances", 0, false) == "0" ? false : true);
-            // Server platforms always end up with MultipleInstances set to 1 and
-            // all others with 0; the value is only written when it differs.
-            if (m_isServerPlatform)
-            {
-                if (!hasMultipleInstance)
-                {                                                           
-                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", 1, false);
-                }
-            }
-            else
-            {
-                if (hasMultipleInstance)
-                {
-                    m_registryManager.WriteRegistryToLocalMachineSetting("MultipleInstances", 0, false);
-                }
-            }
+            // registry.
+            SetupMultipleInstances();
 
             MigrateUserPrefOldNavigateToNavigatePro();
 
